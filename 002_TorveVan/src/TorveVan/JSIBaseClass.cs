@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using Org.Json;
+using Com.Fendelix.Models;
+using System.Json;
+using com.torvevan.inkstone;
+using Handler = Android.OS.Handler;
+using Environment = Android.OS.Environment;
+using Android;
+using Android.Util;
+using AlertDialog = Android.App.AlertDialog;
+using Com.Alipay.Sdk.App;
+using Newtonsoft.Json;
+using AlipaySandbox;
+using Android.Content;
+using static Android.Graphics.ColorSpace;
+using Android.Content.PM;
+using Android.Graphics.Drawables;
+using static Android.Icu.Text.ListFormatter;
+using Android.Speech.Tts;
+using Android.Bluetooth;
+using Plugin.DeviceInfo.Abstractions;
+
+namespace Torvevan
+{
+    /// <summary>
+    /// Device-info bridge. It sets Name to "Device" and keeps the application context rather than
+    /// the activity's.
+    /// </summary>
+    public class TorvevanDevice : JSIBaseClass
+    {
+        public TorvevanDevice(WebView webv)
+        {
+            webView = webv;
+            context = webv.Context.ApplicationContext;
+            Name = "Device";
+        }
+        /// <summary>
+        /// Returns the plugin's device Id. If reading it throws, the exception text is logged and
+        /// returned in place of the Id, so callers get a string either way.
+        /// </summary>
+        [Android.Webkit.JavascriptInterface]
+        [Java.Interop.Export("getDeviceId")]
+        public string getDeviceId()
+        {
+            string IMEI = "";
+            try
+            {
+
+                 
+                IDeviceInfo di = Plugin.DeviceInfo.CrossDeviceInfo.Current;
+                IMEI = di.Id;
+               
+            }
+            catch (Exception e)
+            {
+                IMEI = e.ToString();
+
+
+                Logs.Log("IMEI:" + e.ToString());
+                Toast.MakeText(context, e.Message, ToastLength.Long);
+
+            }
+            return IMEI;
+        }
+
+        /// <summary>
+        /// Returns MainActivity.DeviceSN unchanged; the console lines only mark the value in the
+        /// output.
+        /// </summary>
+        [Android.Webkit.JavascriptInterface]
+        [Java.Interop.Export("getDeviceSN")]
+        public string getDeviceSN()
+        {
+
+            Console.WriteLine("#####################################################");
+            Console.WriteLine(MainActivity.DeviceSN);
+
+        
+
+            return MainActivity.DeviceSN;
+        }
+
+
+
+    }
+
+    /// <summary>
+    /// 支付宝支付
+    /// </summary>
+    public class TorvevanPayAliPay : JSIBaseClass
+    {
+        public TorvevanPayAliPay(WebView webv)
+        {
+            webView = webv;
+            context = webv.Context.ApplicationContext;
+            Name = "AliPay";
+        }
+
+
+
+
+
+        /// <summary>
+        /// Runs Alipay PayV2 synchronously with payinfo and then passes the SDK's "result" entry to
+        /// the script function named by cb.
+        /// </summary>
+        [Android.Webkit.JavascriptInterface]
+        [Java.Interop.Export("aliPay")]
+        public void aliPay( string cb, string payinfo)
+        {
+
+
+            var alipay = new PayTask(JSIBaseClass.MainActivity);
+            IDictionary<string, string> result = alipay.PayV2(payinfo, false);
+
+
+
+            
+            Logs.Log("支付宝支付结果:");
+           
+            foreach (var str in result.Keys) Logs.Log(str + ":" + result[str]);
+
+           
+
+
+            // Builds {"State":0,"JSonData":"<result>"}. State is always 0, so the page must read
+            // the outcome from JSonData. A missing "result" key throws here, before cb is called.
+            string ret = "{\"State\":0,\"JSonData\":" + JsonConvert.SerializeObject(result["result"]) + "}";
+        
+            
+            
+            Logs.Log(ret);
+
+            JSIBaseClass.InvokeJsCallback(cb, ret);
+
+
+
+        }
+
+
+    }
+
+}
