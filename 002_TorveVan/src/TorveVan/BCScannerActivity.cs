@@ -15,7 +15,6 @@ using ZXing;
 using ZXing.OneD;
 using ZXing.QrCode;
 using System.Threading;
-using ZXing.Mobile;
 using Java.Util.Concurrent;
 using Result = ZXing.Result;
 using Android.Speech.Tts;

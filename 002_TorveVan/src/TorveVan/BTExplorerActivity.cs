@@ -14,7 +14,6 @@ using Java.Lang.Reflect;
 using Java.Util;
 using Newtonsoft.Json;
 using Org.Json;
-using Plugin.Settings;
 using Xamarin.Essentials;
 using com.torvevan.inkstone;
 using com.torvevan.inkstone.CommonClasses;

@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Runtime;
 using PdfViewer;
 using PdfViewer.Listener;
+using com.torvevan.inkstone;
 
 namespace Torvevan
 {
@@ -24,7 +25,8 @@ namespace Torvevan
             base.OnCreate(savedInstanceState);
 
             SetContentView(Resource.Layout.pdfview);
-            pdfView = FindViewById<PdfView>(Resource.Layout.pdfview);
+            pdfView = FindViewById<PdfView>(Resource.Id.pdfView);
+            DisplayFromUri(Android.Net.Uri.Parse(Intent.GetStringExtra("PdfUri")));
         }
         void DisplayFromUri(Android.Net.Uri uri)
         {

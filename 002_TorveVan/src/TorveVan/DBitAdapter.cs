@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Android.Widget;
 using Android.Views;
 using Android.Runtime;
+using com.torvevan.inkstone;
 
 namespace Torvevan
 {

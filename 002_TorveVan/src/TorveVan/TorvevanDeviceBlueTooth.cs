@@ -2,7 +2,6 @@ using Android.Bluetooth;
 using Android.Content;
 using Android.Webkit;
 using com.torvevan.inkstone;
-using Plugin.Settings;
 
 namespace Torvevan
 {

@@ -147,7 +147,7 @@ namespace Torvevan
             }
             return json.ToString(4); ;
         }
-        [Java.Interop.Export("verifySignature")]
+        [Java.Interop.Export("updateCert")]
         [Android.Webkit.JavascriptInterface]
         public string updateCert(string req)
         {

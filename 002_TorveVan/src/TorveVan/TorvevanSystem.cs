@@ -22,8 +22,6 @@ using Android.Nfc.Tech;
 using Android.Telephony;
 using Android.Database;
 using static Android.Provider.ContactsContract;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using Android.Support.V4.Content.PM;
 using Android.Graphics;
 using Android.Widget;
@@ -59,7 +57,7 @@ namespace Torvevan
             {
                 webView.ClearCache(true);
                 InkstoneConfig.SetConfiguration("SplashSN", "");
-                DialogHelper.ShowTipsDialog(MainActivity, Resource.Mipmap.dlg_success, MainActivity.Title, "缓存清除完成");
+                DialogHelper.ShowTipsDialog(MainActivity, Resource.Layout.dlg_success, MainActivity.Title, "缓存清除完成");
             });
             return 1;
         }

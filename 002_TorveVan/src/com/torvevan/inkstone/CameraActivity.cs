@@ -29,6 +29,7 @@ namespace com.torvevan.inkstone
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.camera);
+            _imageView = FindViewById<ImageView>(Resource.Id.imageView1);
             TakeAPicture(null, null);
 
         }

@@ -27,6 +27,7 @@ namespace com.torvevan.inkstone
             try
             {
                 base.OnPageStarted(view, url, favicon);
+                if (Initialized == 0) InitializeJSInterface(view);
                 Initialized = 1;
                 Error = 0;
 

@@ -7,7 +7,6 @@ using Android.Widget;
 using System.IO;
 using Android.Graphics;
 using Android.Content;
-using EvteDor.Common;
 using System.Threading;
 
 namespace com.torvevan.inkstone

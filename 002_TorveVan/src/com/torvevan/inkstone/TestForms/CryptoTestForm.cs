@@ -8,7 +8,6 @@ using Android.Views;
 
 using Android.Widget;
 
-using Com.TorveVan.Util;
 
 using com.torvevan.inkstone.CommonClasses;
 

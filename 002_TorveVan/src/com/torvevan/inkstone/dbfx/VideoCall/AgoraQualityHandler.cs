@@ -20,27 +20,16 @@ using Android.Views;
 
 using Android.Widget;
 
-using Clj.Jab.Audiometer.Droid.Libs;
 
-using com.torvevan.inkstone.dbfx.Bluetooth;
 
-using com.torvevan.inkstone.dbfx.Compat;
 
-using com.torvevan.inkstone.dbfx.Const;
 
-using com.torvevan.inkstone.dbfx.Devices;
 
-using com.torvevan.inkstone.dbfx.Entity;
 
-using com.torvevan.inkstone.dbfx.Env;
 
-using com.torvevan.inkstone.dbfx.EventHandlers;
 
-using com.torvevan.inkstone.dbfx.Media;
 
-using com.torvevan.inkstone.dbfx.Util;
 
-using TorveVan.Jab.Droid.TestForms;
 
 using DT.Xamarin.Agora;
 

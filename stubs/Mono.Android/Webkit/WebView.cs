@@ -1,0 +1,273 @@
+// Stand-in for Android.Webkit: a WebView running its page's inline scripts on a Jint engine, its client, settings and JavaScript bridge.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using Android.Content;
+using Android.Graphics;
+using Android.Host;
+using Jint;
+using Jint.Native;
+using Jint.Native.Json;
+using Jint.Runtime;
+using Jint.Runtime.Interop;
+
+namespace Android.Webkit
+{
+    public interface IValueCallback
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class JavascriptInterfaceAttribute : Attribute { }
+
+    public interface IWebResourceRequest
+    {
+        Android.Net.Uri Url { get; }
+        bool IsForMainFrame { get; }
+    }
+
+    public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8, UnsupportedScheme = -10, FileNotFound = -14 }
+
+    public class WebResourceError : Java.Lang.Object
+    {
+        internal WebResourceError(ClientError code, string description) { ErrorCode = code; Description = description; }
+        public ClientError ErrorCode { get; }
+        public string Description { get; }
+    }
+
+    public class WebResourceResponse : Java.Lang.Object
+    {
+        public WebResourceResponse(string mimeType, string encoding, int statusCode, string reasonPhrase, IDictionary<string, string> responseHeaders, Stream data)
+        {
+            MimeType = mimeType; StatusCode = statusCode; ReasonPhrase = reasonPhrase;
+        }
+        public string MimeType { get; }
+        public int StatusCode { get; }
+        public string ReasonPhrase { get; }
+    }
+
+    public class WebViewClient : Java.Lang.Object
+    {
+        public virtual void OnPageStarted(WebView view, string url, Bitmap favicon) { }
+        public virtual void OnPageFinished(WebView view, string url) { }
+        public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error) { }
+        public virtual void OnReceivedHttpError(WebView view, IWebResourceRequest request, WebResourceResponse errorResponse) { }
+        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) { return false; }
+    }
+
+    public class WebChromeClient : Java.Lang.Object { }
+
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+        public bool DomStorageEnabled { get; set; }
+        public bool AllowFileAccess { get; set; } = true;
+    }
+
+    public class WebView : Android.Views.View
+    {
+        const string Glue = "(function(p,u,g){var w=globalThis;w.window=w;var c=w.console={log:function(){p([].map.call(arguments,function(a){" +
+            "return typeof a=='object'&&a?JSON.stringify(a):String(a)}).join(' '))}};c.info=c.warn=c.error=c.debug=c.log;" +
+            "Object.defineProperty(w.location={},'href',{get:u,set:function(v){g(String(v))}})})";
+        static readonly Regex Scripts = new Regex(@"<script(?![^>]*\ssrc\s*=)[^>]*>([\s\S]*?)</script\s*>", RegexOptions.IgnoreCase);
+        readonly Dictionary<string, Java.Lang.Object> bridges = new Dictionary<string, Java.Lang.Object>();
+        Dictionary<Java.Lang.Object, JsObject> wrappers;
+        Engine engine;
+        string html = "";
+
+        public WebView(Context context) : base(context) { NewEngine(); }
+        public WebSettings Settings { get; } = new WebSettings();
+        public WebViewClient WebViewClient { get; set; }
+        public WebChromeClient WebChromeClient { get; set; }
+        public string Url { get; private set; }
+        public string OriginalUrl { get; private set; }
+        public void SetWebViewClient(WebViewClient client) { WebViewClient = client; }
+        public void SetWebChromeClient(WebChromeClient client) { WebChromeClient = client; }
+        public void ClearCache(bool includeDiskFiles) { }
+        internal override string ScreenText => Url;
+
+        public void LoadUrl(string url)
+        {
+            Load(url, () =>
+            {
+                using (var c = new WebClient { Encoding = Encoding.UTF8 })
+                    return c.DownloadString(url);
+            });
+        }
+
+        public void LoadData(string data, string mimeType, string encoding) { Load("about:blank", () => data); }
+
+        void Load(string url, Func<string> fetch)
+        {
+            Device.RunOnUi(() =>
+            {
+                OriginalUrl = Url = url;
+                NewEngine();
+                var request = new Request { Url = Android.Net.Uri.Parse(url) };
+                WebViewClient?.OnPageStarted(this, url, null);
+                try
+                {
+                    html = fetch();
+                }
+                catch (WebException ex) when (ex.Response is HttpWebResponse r)
+                {
+                    using (var s = new StreamReader(r.GetResponseStream()))
+                        html = s.ReadToEnd();
+                    WebViewClient?.OnReceivedHttpError(this, request, new WebResourceResponse(r.ContentType, "utf-8", (int)r.StatusCode, r.StatusDescription, null, null));
+                }
+                catch (Exception ex)
+                {
+                    html = "";
+                    var status = (ex as WebException)?.Status;
+                    var code = ex.InnerException is NotSupportedException ? ClientError.UnsupportedScheme : url.StartsWith("file:") ? ClientError.FileNotFound : status == WebExceptionStatus.NameResolutionFailure ? ClientError.HostLookup
+                        : status == WebExceptionStatus.ConnectFailure ? ClientError.Connect : status == WebExceptionStatus.Timeout ? ClientError.Timeout
+                        : ClientError.Unknown;
+                    WebViewClient?.OnReceivedError(this, request, new WebResourceError(code, ex.Message));
+                    return;
+                }
+                if (Settings.JavaScriptEnabled)
+                    foreach (Match m in Scripts.Matches(html))
+                        Report(Run(m.Groups[1].Value, false));
+                WebViewClient?.OnPageFinished(this, url);
+            });
+        }
+
+        public void EvaluateJavascript(string script, IValueCallback resultCallback)
+        {
+            Device.RunOnUi(() =>
+            {
+                var r = Report(Run(script, resultCallback != null)) ?? "null";
+                resultCallback?.OnReceiveValue(new Java.Lang.String(r));
+            });
+        }
+
+        // Runs js on the UI thread; the JSON of its result, or "Error: <message>".
+        public string Evaluate(string js) { return Device.Invoke(() => Run(js, true)); }
+
+        public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName)
+        {
+            bridges[interfaceName] = obj;
+            engine.SetValue(interfaceName, Wrap(obj));
+        }
+
+        public override void Draw(Canvas canvas)
+        {
+            canvas.DrawColor(Color.White);
+            var text = Regex.Replace(html, @"<(script|style)[^>]*>[\s\S]*?</\1\s*>", "", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, @"<br\s*/?>|</(p|div|tr|li|h\d|table)\s*>", "\n", RegexOptions.IgnoreCase);
+            var lines = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", "")).Split('\n')
+                .Select(l => Regex.Replace(l, @"\s+", " ").Trim()).Where(l => l != "").ToArray();
+            var paint = new Paint { Color = Color.Black, TextSize = 16 };
+            for (int i = 0; i < lines.Length; i++)
+                canvas.DrawText(lines[i], 0, 16 + i * 20, paint);
+        }
+
+        void NewEngine()
+        {
+            engine = new Engine();
+            wrappers = new Dictionary<Java.Lang.Object, JsObject>();
+            engine.Invoke(engine.Evaluate(Glue), new Action<string>(s => Device.Print("[console] " + s)), new Func<string>(() => Url), new Action<string>(Navigate));
+            foreach (var b in bridges)
+                engine.SetValue(b.Key, Wrap(b.Value));
+        }
+
+        void Navigate(string url)
+        {
+            if (Url != null && !Regex.IsMatch(url, "^[a-zA-Z][a-zA-Z0-9+.-]*:") && System.Uri.TryCreate(new System.Uri(Url), url, out var u))
+                url = u.AbsoluteUri;
+            if (WebViewClient == null || !WebViewClient.ShouldOverrideUrlLoading(this, url))
+                Device.Post(() => LoadUrl(url));
+        }
+
+        string Run(string js, bool json)
+        {
+            try
+            {
+                var v = engine.Evaluate(js);
+                var s = json ? new JsonSerializer(engine).Serialize(v) : null;
+                return s != null && s.IsString() ? s.AsString() : "null";
+            }
+            catch (Exception ex)
+            {
+                return "Error: " + ex.Message;
+            }
+        }
+
+        static string Report(string result)
+        {
+            if (!result.StartsWith("Error: "))
+                return result;
+            Device.Print("[console] Uncaught " + result.Substring(7));
+            return null;
+        }
+
+        JsValue Wrap(Java.Lang.Object obj)
+        {
+            if (wrappers.TryGetValue(obj, out var o))
+                return o;
+            wrappers[obj] = o = new JsObject(engine);
+            foreach (var m in obj.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var export = m.GetCustomAttribute<Java.Interop.ExportAttribute>();
+                if (export != null)
+                    o.Set(export.Name ?? m.Name, new ClrFunction(engine, m.Name, (self, args) => Call(obj, m, args)));
+            }
+            return o;
+        }
+
+        JsValue Call(Java.Lang.Object obj, MethodInfo m, JsValue[] args)
+        {
+            var values = m.GetParameters().Select((p, i) => i >= args.Length && p.HasDefaultValue ? p.DefaultValue
+                : Arg(p.ParameterType, i < args.Length ? args[i] : JsValue.Undefined)).ToArray();
+            object r;
+            try
+            {
+                r = m.Invoke(obj, values);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Device.Print("[crash] " + ex.InnerException);
+                throw new JavaScriptException(engine.Intrinsics.Error, "Java exception was raised during method invocation: " + ex.InnerException.Message);
+            }
+            return m.ReturnType == typeof(void) ? JsValue.Undefined : r is Java.Lang.Object j && bridges.ContainsValue(j) ? Wrap(j)
+                : r is Java.Lang.Object ? new JsString(r.ToString()) : JsValue.FromObject(engine, r);
+        }
+
+        object Arg(Type t, JsValue v)
+        {
+            if (t == typeof(string))
+                return v.IsNull() || v.IsUndefined() ? null : TypeConverter.ToString(v);
+            if (t == typeof(bool))
+                return TypeConverter.ToBoolean(v);
+            if (t.IsPrimitive)
+            {
+                var d = TypeConverter.ToNumber(v);
+                return Convert.ChangeType(double.IsNaN(d) ? 0 : t == typeof(double) || t == typeof(float) ? d : Math.Truncate(d), t);
+            }
+            return typeof(Context).IsAssignableFrom(t) ? Context : null;
+        }
+
+        sealed class Request : Java.Lang.Object, IWebResourceRequest
+        {
+            public Android.Net.Uri Url { get; set; }
+            public bool IsForMainFrame => true;
+        }
+    }
+}
+
+namespace Java.Interop
+{
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
+    public sealed class ExportAttribute : Attribute
+    {
+        public ExportAttribute() { }
+        public ExportAttribute(string name) { Name = name; }
+        public string Name { get; set; }
+    }
+}
