@@ -20,9 +20,16 @@ namespace AndroidHost
                 line = line.Trim();
                 if (line == "")
                     continue;
-                var answer = line.StartsWith("!") ? Device.Input(line) : Torvevan.JSIBaseClass.WebView.Evaluate(line);
-                if (!string.IsNullOrEmpty(answer))
-                    Console.WriteLine(answer);
+                try
+                {
+                    var answer = line.StartsWith("!") ? Device.Input(line) : Torvevan.JSIBaseClass.WebView.Evaluate(line);
+                    if (!string.IsNullOrEmpty(answer))
+                        Console.WriteLine(answer);
+                }
+                catch (Exception e)
+                {
+                    Device.Print("[crash] " + e);
+                }
                 Device.Idle();
             }
             Device.Shutdown();

@@ -134,9 +134,9 @@ namespace TorveVan.Tests
             cmd.addSelectSizeOfModuleForQRCode(6);
             cmd.addStoreQRCodeData("No.42 取餐");
             cmd.addPrintQRCode();
-            // The app counts characters, not GB2312 bytes, for pL and the data: 8 of the 10 bytes go out.
-            var data = Encoding.GetEncoding("GB2312").GetBytes("No.42 取餐").Take(8);
-            Assert.Equal(Bytes(new byte[] { GS, 0x28, 0x6b, 3, 0, 0x31, 0x45, 0x31, GS, 0x28, 0x6b, 3, 0, 0x31, 0x43, 6, GS, 0x28, 0x6b, 11, 0, 0x31, 0x50, 0x30 }, data.ToArray(), new byte[] { GS, 0x28, 0x6b, 3, 0, 0x31, 0x51, 0x30 }),
+            // pL counts the GB2312 bytes, and all 10 of them go out.
+            var data = Encoding.GetEncoding("GB2312").GetBytes("No.42 取餐");
+            Assert.Equal(Bytes(new byte[] { GS, 0x28, 0x6b, 3, 0, 0x31, 0x45, 0x31, GS, 0x28, 0x6b, 3, 0, 0x31, 0x43, 6, GS, 0x28, 0x6b, 13, 0, 0x31, 0x50, 0x30 }, data, new byte[] { GS, 0x28, 0x6b, 3, 0, 0x31, 0x51, 0x30 }),
                 EscCommand.toPrimitive(cmd.getCommand().Cast<byte>().ToArray()));
         }
 

@@ -89,10 +89,11 @@ namespace Torvevan
         public void addStoreQRCodeData(String content)
         {
             byte[] bytes = { 0x1d, 0x28, 0x6b, 0x00, 0x00, 0x31, 0x50, 0x30 };
-            bytes[3] = (byte)((content.Length + 3) % 256);
-            bytes[4] = (byte)((content.Length + 3) / 256);
+            int length = System.Text.Encoding.GetEncoding("GB2312").GetByteCount(content);
+            bytes[3] = (byte)((length + 3) % 256);
+            bytes[4] = (byte)((length + 3) / 256);
             addArrayToCommand(bytes);
-            addStrToCommand(content, content.Length);
+            addStrToCommand(content, length);
         }
 
         private void addStrToCommand(string str, int length)

@@ -110,7 +110,18 @@ namespace Android.Widget
     public class TextView : View
     {
         public TextView(Context context) : base(context) { }
-        public string Text { get; set; } = "";
+        string text = "";
+        // What the shown screen's text views change to is printed, e.g. Splash's countdown.
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                if (value != text && Context == Device.Top)
+                    Device.Print("[text] " + Device.NameOf("Id", Id) + " " + value);
+                text = value;
+            }
+        }
         public Color TextColor { get; private set; }
         internal override string ScreenText => Text;
         public void SetTextColor(Color color) { TextColor = color; }

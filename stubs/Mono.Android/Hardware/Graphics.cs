@@ -129,7 +129,7 @@ namespace Android.Graphics
         }
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
         {
-            var dir = Path.Combine(Path.GetDirectoryName(Android.Host.Device.App.Location), "Resources");
+            var dir = Path.Combine(Android.Host.Device.AppDir, "Resources");
             var name = Android.Host.Device.NameOf("Drawable", id);
             return DecodeFile(Path.Combine(dir, name != null ? "drawable" : "mipmap", (name ?? Android.Host.Device.NameOf("Mipmap", id)) + ".png"));
         }
