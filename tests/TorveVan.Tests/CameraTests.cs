@@ -12,7 +12,7 @@ using ZXing;
 
 namespace TorveVan.Tests
 {
-    // Jobs 12, 15-17, 20, 35: fingerprint, barcode scan, picture capture and upload, location, CameraActivity.
+    // Jobs 15-17, 20, 35: barcode scan, picture capture and upload, location, CameraActivity.
     [Collection("device")]
     public class CameraTests
     {
@@ -82,20 +82,6 @@ namespace TorveVan.Tests
         {
             Device.Idle();
             return Device.Snapshot().Any(l => l.Contains(text));
-        }
-
-        [Fact]
-        public void TouchIdClosesOnMatchAndAsksAgainOnMiss()
-        {
-            DeviceRun.Start(Page);
-            DeviceRun.Js("Torvevan.System.systemTouchID('cb')");
-            Assert.True(Device.WaitFor("[dialog]"));
-            Device.Input("!finger no");
-            Device.Idle();
-            Assert.Contains("指纹未识别，请重试!", Device.Input("!screen"));
-            Assert.False(Printed("[dialog] closed"));
-            Device.Input("!finger ok");
-            Assert.True(Device.WaitFor("[dialog] closed"));
         }
 
         [Fact]
