@@ -16,7 +16,7 @@ namespace TorveVan.Tests
     [Collection("device")]
     public class CameraTests
     {
-        const string Page = "<script>var Available = 'Available'; function cb(x) { console.log('cb ' + x); } function st(x) { console.log('st ' + x.provider + ' ' + x.Available); } function loc(x) { console.log('loc ' + x.latitude + ',' + x.longitude); }</script>";
+        const string Page = "<script>function cb(x) { console.log('cb ' + x); } function st(x) { console.log('st ' + x.provider + ' ' + x.status); } function loc(x) { console.log('loc ' + x.latitude + ',' + x.longitude); }</script>";
 
         static string Png(Action<Graphics> draw, int w = 400, int h = 200)
         {

@@ -112,6 +112,7 @@ namespace TorveVan.Tests
             Assert.Equal(0, (int)all["State"]);
             Assert.Contains(all["Certs"], x => (string)x["containername"] == c);
             Assert.Equal(c, (string)Security("getCert(" + S(c) + ", 'pw33')")["Cert"]["containername"]);
+            Assert.Null(Security("getCert('AXContainer_none', 'pw33')")["Cert"]);
             Assert.Empty(Security("getCerts('wrong')")["Certs"]);
         }
 

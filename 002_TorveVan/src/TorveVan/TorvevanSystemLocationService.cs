@@ -143,7 +143,7 @@ namespace Torvevan
         {
             if (callBackGPSStatus != "")
             {
-                var st = "{\"provider\":\"" + provider + "\"," + status.ToString() + "}";
+                var st = "{\"provider\":\"" + provider + "\",\"status\":\"" + status.ToString() + "\"}";
                 InvokeJsCallback(callBackGPSStatus, st);
                 Logs.Log(st);
             }

@@ -137,6 +137,7 @@ namespace Android.Widget
         public ImageView(Context context) : base(context) { }
         public Drawable Drawable { get; private set; }
         public void SetImageBitmap(Bitmap bm) { Drawable = new BitmapDrawable(null, bm); }
+        internal override string ScreenText => (Drawable as BitmapDrawable)?.Bitmap is Bitmap b ? b.Width + "x" + b.Height : null;
     }
 
     public class ProgressBar : View

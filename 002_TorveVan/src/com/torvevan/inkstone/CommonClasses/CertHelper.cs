@@ -155,6 +155,8 @@ namespace com.torvevan.inkstone.CommonClasses
                     break;
                 }
             }
+            if (item != null && item.GetString("containername") != certname)
+                item = null;
             return item;
         }
 
