@@ -41,7 +41,7 @@ namespace AgoraIO.Media
 {
     public class RtcTokenBuilder
     {
-        public enum Role { RoleAttendee = 0, RolePublisher = 1, RoleSubscriber = 2, RoleAdmin = 101 }
+        public enum Role { RolePublisher = 1 }
 
         public string buildTokenWithUid(string appId, string appCertificate, string channelName, uint uid, Role role, uint privilegeTs)
         {

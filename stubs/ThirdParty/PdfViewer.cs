@@ -11,7 +11,6 @@ namespace PdfViewer
         public PdfView(Context context) : base(context) { }
 
         public DocumentMeta DocumentMeta { get; private set; }
-        public int PageCount { get; private set; }
 
         public Configurator FromUri(Android.Net.Uri uri) => new Configurator(this, () => new WebClient().DownloadData(uri.ToString()));
         public Configurator FromBytes(byte[] bytes) => new Configurator(this, () => bytes);
@@ -23,43 +22,34 @@ namespace PdfViewer
             int page;
             EventHandler<PageChangedEventArgs> pageChanged;
             EventHandler<LoadCompletedEventArgs> loaded;
-            EventHandler<PageErrorEventArgs> pageError;
 
             internal Configurator(PdfView view, Func<byte[]> source) { this.view = view; this.source = source; }
             public Configurator DefaultPage(int page) { this.page = page; return this; }
             public Configurator SetOnPageChanged(EventHandler<PageChangedEventArgs> h) { pageChanged = h; return this; }
             public Configurator SetOnLoad(EventHandler<LoadCompletedEventArgs> h) { loaded = h; return this; }
-            public Configurator SetOnPageError(EventHandler<PageErrorEventArgs> h) { pageError = h; return this; }
+            public Configurator SetOnPageError(EventHandler<PageErrorEventArgs> h) => this;
             public Configurator EnableAnnotationRendering(bool enable) => this;
             public Configurator ScrollHandle(Scroll.DefaultScrollHandle handle) => this;
             public Configurator Spacing(int dp) => this;
 
             public void Load()
             {
+                int pages;
                 using (var doc = UglyToad.PdfPig.PdfDocument.Open(source()))
-                {
-                    view.PageCount = doc.NumberOfPages;
-                    view.DocumentMeta = new DocumentMeta { Title = doc.Information.Title, Author = doc.Information.Author };
-                }
-                loaded?.Invoke(view, new LoadCompletedEventArgs(view.PageCount));
-                pageChanged?.Invoke(view, new PageChangedEventArgs(page, view.PageCount));
+                    pages = doc.NumberOfPages;
+                view.DocumentMeta = new DocumentMeta();
+                loaded?.Invoke(view, new LoadCompletedEventArgs());
+                pageChanged?.Invoke(view, new PageChangedEventArgs(page, pages));
             }
         }
     }
 
-    public class DocumentMeta
-    {
-        public string Title, Author;
-    }
+    public class DocumentMeta { }
 }
 
 namespace PdfViewer.Listener
 {
-    public class LoadCompletedEventArgs : EventArgs
-    {
-        public LoadCompletedEventArgs(int pages) { NbPages = pages; }
-        public int NbPages { get; }
-    }
+    public class LoadCompletedEventArgs : EventArgs { }
 
     public class PageChangedEventArgs : EventArgs
     {
@@ -68,11 +58,7 @@ namespace PdfViewer.Listener
         public int PageCount { get; }
     }
 
-    public class PageErrorEventArgs : EventArgs
-    {
-        public int Page { get; set; }
-        public Exception Cause { get; set; }
-    }
+    public class PageErrorEventArgs : EventArgs { }
 }
 
 namespace PdfViewer.Scroll

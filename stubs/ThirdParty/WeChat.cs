@@ -21,7 +21,6 @@ namespace Com.Tencent.MM.Opensdk.Modelbase
     {
         public int errCode;
         public string ErrStr;
-        public string Transaction;
         public int Type { get; internal set; }
     }
 }
@@ -68,7 +67,7 @@ namespace Com.Tencent.MM.Opensdk.Modelmsg
 
         public class Resp : BaseResp
         {
-            public string Code, OpenId, State, Lang, Country;
+            public string Code, OpenId;
         }
     }
 }
@@ -130,7 +129,6 @@ namespace Com.Tencent.MM.Opensdk.Openapi
             var intent = new Intent(context, entry);
             intent.PutExtra("_wxapi_command_type", req.Type);
             intent.PutExtra("_wxapi_baseresp_errcode", -2);
-            intent.PutExtra("_wxapi_baseresp_transaction", req.Transaction);
             context.StartActivity(intent);
             return true;
         }
@@ -141,7 +139,6 @@ namespace Com.Tencent.MM.Opensdk.Openapi
             var resp = type == 1 ? new SendAuth.Resp() : new BaseResp();
             resp.Type = type;
             resp.errCode = intent.GetIntExtra("_wxapi_baseresp_errcode", 0);
-            resp.Transaction = intent.GetStringExtra("_wxapi_baseresp_transaction");
             handler.OnResp(resp);
             return true;
         }

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TorveVan.Tests
 {
-    // Jobs 13, 18 and 24-29: the PDF viewer, the video call, WeChat, Alipay and the device info, called as a page calls them.
+    // Jobs 13, 18, 19 and 24-29: the PDF viewer, the video call, the screen orientation, WeChat, Alipay and the device info, called as a page calls them.
     [Collection("device")]
     public class ServicesTests
     {
@@ -132,6 +132,16 @@ namespace TorveVan.Tests
             var id = DeviceRun.Js("Torvevan.DeviceInfo.getDeviceId()");
             Assert.Equal("\"" + File.ReadAllText(Path.Combine(Device.DataDir, "android_id")).Trim() + "\"", id);
             Assert.Equal("\"" + MainActivity.DeviceSN + "\"", DeviceRun.Js("Torvevan.DeviceInfo.getDeviceSN()"));
+        }
+
+        [Fact]
+        public void SetScreenOrientationTurnsMainActivity()
+        {
+            var main = DeviceRun.Start();
+            DeviceRun.Js("Torvevan.System.Advance.setScreenOrientation('1')");
+            Assert.Equal(Android.Content.PM.ScreenOrientation.Landscape, main.RequestedOrientation);
+            DeviceRun.Js("Torvevan.System.Advance.setScreenOrientation('0')");
+            Assert.Equal(Android.Content.PM.ScreenOrientation.Portrait, main.RequestedOrientation);
         }
     }
 }

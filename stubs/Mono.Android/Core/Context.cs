@@ -24,7 +24,6 @@ namespace Android.Content
         public virtual ContentResolver ContentResolver => new ContentResolver();
         public virtual Resources Resources => new Resources();
         public virtual Java.IO.File CacheDir => new Java.IO.File(Path.Combine(Device.DataDir, "cache"));
-        public virtual Java.IO.File FilesDir => new Java.IO.File(Path.Combine(Device.DataDir, "files"));
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
             var f = new Java.IO.File(Path.Combine(Device.DataDir, "external", type ?? ""));
@@ -73,7 +72,6 @@ namespace Android.Content
             Device.RegisterReceiver(receiver, filter, this);
             return null;
         }
-        public virtual void SendBroadcast(Intent intent) { Device.SendBroadcast(intent); }
     }
 
     public class ContextWrapper : Context
@@ -96,11 +94,11 @@ namespace Android.Content
     }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, SingleTop = 0x20000000, ClearTop = 0x4000000 }
+    public enum ActivityFlags { NewTask = 0x10000000, SingleTop = 0x20000000 }
     [Flags]
-    public enum FileCreationMode { Private = 0, MultiProcess = 4, Append = 32768 }
+    public enum FileCreationMode { MultiProcess = 4, Append = 32768 }
     [Flags]
-    public enum IntentUriType { None = 0, Scheme = 1, AndroidAppScheme = 2 }
+    public enum IntentUriType { Scheme = 1, AndroidAppScheme = 2 }
 
     public class Intent : Java.Lang.Object
     {
@@ -110,7 +108,6 @@ namespace Android.Content
         internal Type ComponentType;
         string type;
         Android.Net.Uri data;
-        readonly List<string> categories = new List<string>();
         public Intent() { }
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; data = uri; }
@@ -124,13 +121,11 @@ namespace Android.Content
         public Intent SetData(Android.Net.Uri uri) { data = uri; type = null; return this; }
         public Intent SetType(string mimeType) { type = mimeType; data = null; return this; }
         public Intent SetFlags(ActivityFlags flags) { return this; }
-        public Intent AddCategory(string category) { categories.Add(category); return this; }
+        public Intent AddCategory(string category) { return this; }
         public Intent SetComponent(ComponentName component) { ComponentType = null; return this; }
         Intent Put(string name, object value) { Extras.Map[name] = value; return this; }
         public Intent PutExtra(string name, string value) { return Put(name, value); }
         public Intent PutExtra(string name, int value) { return Put(name, value); }
-        public Intent PutExtra(string name, long value) { return Put(name, value); }
-        public Intent PutExtra(string name, bool value) { return Put(name, value); }
         public Intent PutExtra(string name, Java.Lang.Object value) { return Put(name, value); }
         public string GetStringExtra(string name) { return Extras.Map.TryGetValue(name, out var v) ? v as string : null; }
         public int GetIntExtra(string name, int defaultValue) { return Extras.Map.TryGetValue(name, out var v) && v is int i ? i : defaultValue; }
@@ -157,8 +152,6 @@ namespace Android.Content
                     intent.Action = v;
                 else if (k == "scheme")
                     d = v + ":" + d;
-                else if (k == "category")
-                    intent.AddCategory(v);
                 else if (k.StartsWith("S."))
                     intent.PutExtra(k.Substring(2), v);
                 else if (k.StartsWith("i."))
@@ -207,7 +200,7 @@ namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted = 0 }
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTask = 2 }
     [Flags]
     public enum PackageInfoFlags { Activities = 1, MatchDefaultOnly = 65536 }
     public class ResolveInfo : Java.Lang.Object { }
@@ -227,7 +220,7 @@ namespace Android.Content.PM
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     public class Application : ContextWrapper
     {
@@ -238,15 +231,13 @@ namespace Android.App
     {
         internal Activity Caller;
         internal int RequestCode = -1;
-        internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
         internal View Content;
         bool stopped;
         ScreenOrientation orientation = ScreenOrientation.Unspecified;
         public Intent Intent { get; set; }
         public string Title { get; set; }
         public Window Window { get; } = new Window();
-        public IWindowManager WindowManager => Window.WindowManager;
+        public WindowManager WindowManager => Window.WindowManager;
         bool finishing;
         public ScreenOrientation RequestedOrientation
         {
@@ -271,21 +262,8 @@ namespace Android.App
             stopped = true;
             OnStop();
         }
-        internal void Resume()
-        {
-            if (stopped)
-            {
-                stopped = false;
-                OnRestart();
-                OnStart();
-            }
-            OnResume();
-        }
+        internal void Resume() { stopped = false; }
         protected internal virtual void OnCreate(Bundle savedInstanceState) { }
-        protected internal virtual void OnStart() { }
-        protected internal virtual void OnRestart() { }
-        protected internal virtual void OnResume() { }
-        protected internal virtual void OnPause() { }
         protected internal virtual void OnStop() { }
         protected internal virtual void OnDestroy() { }
         protected internal virtual void OnNewIntent(Intent intent) { }
@@ -300,12 +278,6 @@ namespace Android.App
         public void RunOnUiThread(Action action) { Device.RunOnUi(action); }
         public override void StartActivity(Intent intent) { StartActivityForResult(intent, -1); }
         public void StartActivityForResult(Intent intent, int requestCode) { Device.StartActivity(this, intent, requestCode, this); }
-        public void SetResult(Result resultCode) { SetResult(resultCode, null); }
-        public void SetResult(Result resultCode, Intent data)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
-        }
         public virtual void Finish()
         {
             if (finishing)

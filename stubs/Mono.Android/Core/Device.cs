@@ -273,24 +273,21 @@ namespace Android.Host
         static View Build(Context context, XElement e)
         {
             var n = e.Name.LocalName;
-            var type = n == "RelativeLayout" || n == "FrameLayout" ? typeof(ViewGroup) : n.Contains('.') ? FindType(n) : new[] { "Widget", "Views", "Webkit" }.Select(ns => typeof(View).Assembly.GetType("Android." + ns + "." + n)).FirstOrDefault(t => t != null);
+            var type = n.Contains('.') ? FindType(n) : new[] { "Widget", "Views" }.Select(ns => typeof(View).Assembly.GetType("Android." + ns + "." + n)).FirstOrDefault(t => t != null);
             if (type == null)
                 throw new InvalidOperationException("Binary XML: error inflating class " + n);
-            var c1 = type.GetConstructor(new[] { typeof(Context) });
-            var v = (View)(c1 != null ? c1.Invoke(new object[] { context }) : Activator.CreateInstance(type, context, null));
+            var v = (View)Activator.CreateInstance(type, context);
             var id = (string)e.Attribute(Ns + "id");
             if (id != null)
                 v.Id = IdOf("Id", id.Substring(id.IndexOf('/') + 1));
-            if (v is TextView tv && e.Attribute(Ns + "text") != null)
-                tv.Text = (string)e.Attribute(Ns + "text");
             var vis = (string)e.Attribute(Ns + "visibility");
-            v.Visibility = vis == "gone" ? ViewStates.Gone : vis == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+            v.Visibility = vis == "gone" ? ViewStates.Gone : ViewStates.Visible;
             foreach (var child in e.Elements())
                 ((ViewGroup)v).AddView(Build(context, child));
             return v;
         }
 
-        // A class of the app or its libraries by its full name (Java names match case-insensitively), or by its [Activity(Name=...)].
+        // A class of the app or its libraries by its full name (Java names match case-insensitively).
         internal static Type FindType(string name)
         {
             var asms = new[] { App, typeof(Device).Assembly }.Concat(App.GetReferencedAssemblies().Select(a =>
@@ -304,8 +301,7 @@ namespace Android.Host
                     return null;
                 }
             })).Where(a => a != null);
-            return asms.Select(a => a.GetType(name) ?? a.GetType(name, false, true)).FirstOrDefault(t => t != null)
-                ?? App.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.Name == name || t.GetCustomAttribute<ServiceAttribute>()?.Name == name || t.GetCustomAttribute<BroadcastReceiverAttribute>()?.Name == name);
+            return asms.Select(a => a.GetType(name) ?? a.GetType(name, false, true)).FirstOrDefault(t => t != null);
         }
 
         // Activities.
@@ -328,11 +324,8 @@ namespace Android.Host
                 a.Intent = intent;
                 a.Start(caller, requestCode, attr?.Label ?? "");
                 var prev = Top;
-                prev?.OnPause();
                 Stack.Add(a);
                 a.OnCreate(null);
-                a.OnStart();
-                a.OnResume();
                 Print("[activity] shown " + type.FullName);
                 Walk(a.Content, v => v.OnShown());
                 if (prev != null && attr?.Theme?.Contains("Translucent") != true)
@@ -347,10 +340,8 @@ namespace Android.Host
                 return;
             Stack.RemoveAt(i);
             bool wasTop = i == Stack.Count;
-            if (wasTop)
-                a.OnPause();
             if (a.Caller != null && a.RequestCode >= 0)
-                a.Caller.OnActivityResult(a.RequestCode, a.ResultCode, a.ResultData);
+                a.Caller.OnActivityResult(a.RequestCode, Result.Canceled, null);
             if (wasTop && Top != null)
                 Top.Resume();
             a.Stop();
@@ -384,9 +375,8 @@ namespace Android.Host
                 {
                     var path = new Java.IO.File(output.Path).AbsolutePath;
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    var ext = Path.GetExtension(path).ToLowerInvariant();
                     using (var img = System.Drawing.Image.FromFile(camera))
-                        img.Save(path, ext == ".png" ? System.Drawing.Imaging.ImageFormat.Png : ext == ".bmp" ? System.Drawing.Imaging.ImageFormat.Bmp : System.Drawing.Imaging.ImageFormat.Jpeg);
+                        img.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
                 result = Result.Ok;
             }

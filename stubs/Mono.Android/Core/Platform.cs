@@ -11,9 +11,9 @@ using Android.Host;
 namespace Android.OS
 {
     public enum BuildVersionCodes { P = 28 }
-    public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
+    public enum StartCommandResult { Sticky = 1 }
     [Flags]
-    public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+    public enum StartCommandFlags { }
     public interface IBinder { }
     public class Handler : Java.Lang.Object { }
 
@@ -59,9 +59,9 @@ namespace Android.OS
 
 namespace Android.App
 {
-    public enum NotificationImportance { Low = 2, Default = 3, High = 4 }
+    public enum NotificationImportance { Default = 3 }
     [Flags]
-    public enum NotificationDefaults { Sound = 1, Vibrate = 2, Lights = 4, All = -1 }
+    public enum NotificationDefaults { All = -1 }
     [Flags]
     public enum PendingIntentFlags { UpdateCurrent = 134217728 }
 
@@ -221,14 +221,9 @@ namespace Android
     {
         public static class Animation
         {
-            public const int FadeIn = 17432576, FadeOut = 17432577, SlideInLeft = 17432578, SlideOutRight = 17432579;
+            public const int FadeIn = 17432576, SlideOutRight = 17432579;
         }
     }
-}
-
-namespace Android.Util
-{
-    public interface IAttributeSet { }
 }
 
 namespace Android.Support.V4.Content
@@ -287,7 +282,6 @@ namespace Java.IO
         public File(File parent, string child) : this(parent.Path, child) { }
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path);
         public bool Exists() { return System.IO.File.Exists(Path) || Directory.Exists(Path); }
         public bool Mkdirs()
         {
@@ -330,6 +324,7 @@ namespace Android.Speech { class Empty { } }
 namespace Android.Speech.Tts { class Empty { } }
 namespace Android.Nfc { class Empty { } }
 namespace Android.Nfc.Tech { class Empty { } }
+namespace Android.Util { class Empty { } }
 namespace Android.Views.InputMethods { class Empty { } }
 namespace Android.Support.V4.Content.PM { class Empty { } }
 namespace Android.Support.V4.Widget { class Empty { } }

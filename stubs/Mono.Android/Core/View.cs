@@ -11,25 +11,22 @@ using Android.Widget;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
     [Flags]
-    public enum WindowManagerFlags { KeepScreenOn = 128, Fullscreen = 1024, TranslucentStatus = 67108864, TranslucentNavigation = 134217728 }
+    public enum WindowManagerFlags { TranslucentStatus = 67108864, TranslucentNavigation = 134217728 }
 
     public class View : Java.Lang.Object
     {
         public View(Context context) { Context = context; }
-        public View(Context context, Android.Util.IAttributeSet attrs) : this(context) { }
         public Context Context { get; }
         public int Id { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
         public int Width { get; private set; }
-        public int Height { get; private set; }
         public float Alpha { get; set; } = 1;
         public Rect ClipBounds { get; set; }
         public Drawable Background { get; set; }
-        public int MinimumWidth { get; private set; }
         public event EventHandler Click;
         internal virtual string ScreenText => null;
         internal virtual void OnShown() { }
@@ -38,10 +35,9 @@ namespace Android.Views
         public void Layout(int l, int t, int r, int b)
         {
             Width = r - l;
-            Height = b - t;
         }
         public void SetBackgroundColor(Color color) { Background = new ColorDrawable(color); }
-        public void SetMinimumWidth(int minWidth) { MinimumWidth = minWidth; }
+        public void SetMinimumWidth(int minWidth) { }
         public bool PerformClick()
         {
             if (!Enabled || Click == null)
@@ -87,25 +83,21 @@ namespace Android.Views
         public int Height => 1920;
     }
 
-    public interface IWindowManager
+    public class WindowManager : Java.Lang.Object
     {
-        Display DefaultDisplay { get; }
+        public Display DefaultDisplay { get; } = new Display();
     }
 
     public class Window : Java.Lang.Object
     {
-        class Manager : Java.Lang.Object, IWindowManager
-        {
-            public Display DefaultDisplay { get; } = new Display();
-        }
-        public IWindowManager WindowManager { get; } = new Manager();
+        public WindowManager WindowManager { get; } = new WindowManager();
         public void AddFlags(WindowManagerFlags flags) { }
     }
 }
 
 namespace Android.Widget
 {
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Long = 1 }
 
     public class TextView : View
     {
@@ -122,9 +114,8 @@ namespace Android.Widget
                 text = value;
             }
         }
-        public Color TextColor { get; private set; }
         internal override string ScreenText => Text;
-        public void SetTextColor(Color color) { TextColor = color; }
+        public void SetTextColor(Color color) { }
     }
 
     public class Button : TextView
@@ -187,22 +178,18 @@ namespace Android.Widget
         }
         internal void Click(int position)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, ItemView(position), position, adapter.GetItemId(position)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(ItemView(position), position));
         }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(ListView parent, View view, int position, long id)
+            public ItemClickEventArgs(View view, int position)
             {
-                Parent = parent;
                 View = view;
                 Position = position;
-                Id = id;
             }
-            public ListView Parent { get; }
             public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -249,10 +236,6 @@ namespace Android.App
         }
         public void Cancel()
         {
-            Dismiss();
-        }
-        public void Dismiss()
-        {
             if (!showing)
                 return;
             if (!hidden)
@@ -262,11 +245,7 @@ namespace Android.App
         }
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public class AlertDialog : Dialog
     {
@@ -282,16 +261,15 @@ namespace Android.App
         {
             if (!Buttons.TryGetValue(which, out var b))
                 return false;
-            b.Item2?.Invoke(this, new DialogClickEventArgs(which));
-            Device.Post(Dismiss);
+            b.Item2?.Invoke(this, new DialogClickEventArgs());
+            Device.Post(Cancel);
             return true;
         }
 
         public class Builder : Java.Lang.Object
         {
             readonly Context context;
-            public Builder(Context context) { this.context = context; }
-            public Builder(Context context, int themeResId) : this(context) { }
+            public Builder(Context context, int themeResId) { this.context = context; }
             public AlertDialog Create() { return new AlertDialog(context); }
         }
     }

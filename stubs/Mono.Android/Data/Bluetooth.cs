@@ -88,17 +88,12 @@ namespace Android.Bluetooth
             return true;
         }
 
-        internal static void Send(string action, BluetoothDevice dev, Bond state = 0, Bond old = 0)
+        internal static void Send(string action, BluetoothDevice dev)
         {
             var intent = new Intent(action);
             if (dev != null)
             {
                 intent.PutExtra(BluetoothDevice.ExtraDevice, dev);
-            }
-            if (state != 0)
-            {
-                intent.PutExtra(BluetoothDevice.ExtraBondState, (int)state);
-                intent.PutExtra(BluetoothDevice.ExtraPreviousBondState, (int)old);
             }
             Device.SendBroadcast(intent);
         }
@@ -111,8 +106,6 @@ namespace Android.Bluetooth
         public const string ActionClassChanged = "android.bluetooth.device.action.CLASS_CHANGED";
         public const string ActionBondStateChanged = "android.bluetooth.device.action.BOND_STATE_CHANGED";
         public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
-        public const string ExtraBondState = "android.bluetooth.device.extra.BOND_STATE";
-        public const string ExtraPreviousBondState = "android.bluetooth.device.extra.PREVIOUS_BOND_STATE";
         [JsonProperty("address")] public string Address { get; internal set; }
         [JsonProperty("name")] public string Name { get; internal set; }
         [JsonProperty("bond"), JsonConverter(typeof(StringEnumConverter))] public Bond BondState { get; internal set; } = Bond.None;
@@ -142,10 +135,9 @@ namespace Android.Bluetooth
 
         void SetBond(Bond state)
         {
-            var old = BondState;
             BondState = state;
             BluetoothAdapter.Save();
-            BluetoothAdapter.Send(ActionBondStateChanged, this, state, old);
+            BluetoothAdapter.Send(ActionBondStateChanged, this);
         }
 
         public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid)

@@ -30,7 +30,7 @@ namespace Org.Json
             }
         }
 
-        internal static JToken Wrap(object value) => value is JSONObject o ? o.Token : value is JSONArray a ? a.Token : value is Java.Lang.Object j ? new JValue(j.ToString()) : JToken.FromObject(value);
+        internal static JToken Wrap(object value) => value is JSONObject o ? o.Token : value is JSONArray a ? a.Token : JToken.FromObject(value);
 
         internal static string Write(JToken token, int indent)
         {
@@ -55,8 +55,6 @@ namespace Org.Json
         JToken Get(string name) => Token[name] ?? throw new JSONException("No value for " + name);
 
         public string GetString(string name) => Get(name) is JValue v && v.Type == JTokenType.String ? (string)v : Write(Get(name), 0);
-
-        public JSONObject GetJSONObject(string name) => Get(name) is JObject o ? new JSONObject(o) : throw new JSONException("Value " + Get(name) + " at " + name + " of type " + Get(name).Type + " cannot be converted to JSONObject");
 
         public JSONArray GetJSONArray(string name) => Get(name) is JArray a ? new JSONArray(a) : throw new JSONException("Value " + Get(name) + " at " + name + " of type " + Get(name).Type + " cannot be converted to JSONArray");
 

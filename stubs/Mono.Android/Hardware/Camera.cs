@@ -97,10 +97,7 @@ namespace Android.Hardware.Camera2
 {
     public class CameraManager : Java.Lang.Object { }
 }
-namespace Android.Hardware.Camera2.Params
-{
-    public class StreamConfigurationMap : Java.Lang.Object { }
-}
+namespace Android.Hardware.Camera2.Params { class Empty { } }
 namespace Android.Views
 {
     public class TextureView : View
@@ -115,15 +112,14 @@ namespace Android.Views
             if (SurfaceTexture != null)
                 return;
             SurfaceTexture = new SurfaceTexture();
-            SurfaceTextureAvailable?.Invoke(this, new SurfaceTextureAvailableEventArgs(SurfaceTexture, Width, Height));
+            SurfaceTextureAvailable?.Invoke(this, new SurfaceTextureAvailableEventArgs());
         }
         internal override void OnHidden()
         {
-            var st = SurfaceTexture;
-            if (st == null)
+            if (SurfaceTexture == null)
                 return;
             SurfaceTexture = null;
-            SurfaceTextureDestroyed?.Invoke(this, new SurfaceTextureDestroyedEventArgs(st));
+            SurfaceTextureDestroyed?.Invoke(this, new SurfaceTextureDestroyedEventArgs());
         }
         // While a camera preview runs on the surface: the camera's picture fitted into width x height on white; else a blank bitmap.
         public Bitmap GetBitmap(int width, int height)
@@ -142,18 +138,7 @@ namespace Android.Views
             return b;
         }
 
-        public class SurfaceTextureAvailableEventArgs : EventArgs
-        {
-            public SurfaceTextureAvailableEventArgs(SurfaceTexture surface, int width, int height) { Surface = surface; Width = width; Height = height; }
-            public SurfaceTexture Surface { get; }
-            public int Width { get; }
-            public int Height { get; }
-        }
-        public class SurfaceTextureDestroyedEventArgs : EventArgs
-        {
-            public SurfaceTextureDestroyedEventArgs(SurfaceTexture surface) { Surface = surface; }
-            public SurfaceTexture Surface { get; }
-            public bool Handled { get; set; } = true;
-        }
+        public class SurfaceTextureAvailableEventArgs : EventArgs { }
+        public class SurfaceTextureDestroyedEventArgs : EventArgs { }
     }
 }

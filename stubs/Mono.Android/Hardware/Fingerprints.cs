@@ -4,8 +4,8 @@ using Android.OS;
 
 namespace Android.Hardware.Fingerprints
 {
-    public enum FingerprintState { ErrorCanceled = 5 }
-    public enum FingerprintAuthenticationFlags { None = 0 }
+    public enum FingerprintState { }
+    public enum FingerprintAuthenticationFlags { }
     public class FingerprintManager : Java.Lang.Object
     {
         static AuthenticationCallback pending;

@@ -17,15 +17,11 @@ namespace Android.Graphics
         public static Color Black => new Color(0, 0, 0);
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color LightGray => new Color(211, 211, 211);
-        public int ToArgb() { return A << 24 | R << 16 | G << 8 | B; }
         internal D.Color Gdi => D.Color.FromArgb(A, R, G, B);
     }
     public class Rect
     {
-        public int Left, Top, Right, Bottom;
-        public Rect(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public int Width() { return Right - Left; }
-        public int Height() { return Bottom - Top; }
+        public Rect(int left, int top, int right, int bottom) { }
     }
     public enum ImageFormatType { Jpeg = 256 }
     public class ColorSpace : Java.Lang.Object { }
@@ -85,11 +81,10 @@ namespace Android.Graphics
         public class Options : Java.Lang.Object
         {
             public bool InJustDecodeBounds { get; set; }
-            public int InSampleSize { get; set; }
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
         }
-        // Set OutWidth/OutHeight before a full decode scale to that size (the app's BitmapHelpers relies on it); else InSampleSize divides.
+        // Set OutWidth/OutHeight before a full decode scale to that size (the app's BitmapHelpers relies on it).
         public static Bitmap DecodeStream(Stream stream, Rect outPadding = null, Options opts = null)
         {
             D.Bitmap b;
@@ -108,7 +103,6 @@ namespace Android.Graphics
                     }
                     int w = img.Width, h = img.Height;
                     if (opts != null && opts.OutWidth > 0 && opts.OutHeight > 0) { w = opts.OutWidth; h = opts.OutHeight; }
-                    else if (opts != null && opts.InSampleSize > 1) { w = Math.Max(1, w / opts.InSampleSize); h = Math.Max(1, h / opts.InSampleSize); }
                     b = w == img.Width && h == img.Height ? new D.Bitmap(img) : Bitmap.CreateScaledBitmap(new Bitmap(img), w, h, true).Image;
                 }
             }
@@ -143,8 +137,6 @@ namespace Android.Graphics
     {
         readonly Bitmap bitmap;
         public Canvas(Bitmap bitmap) { this.bitmap = bitmap; }
-        public int Width => bitmap.Width;
-        public int Height => bitmap.Height;
         public void DrawColor(Color color)
         {
             using (var g = D.Graphics.FromImage(bitmap.Image))
@@ -174,7 +166,4 @@ namespace Android.Graphics.Drawables
         public Android.Graphics.Bitmap Bitmap { get; }
     }
 }
-namespace Android.Graphics.Pdf
-{
-    public class PdfDocument : Java.Lang.Object { }
-}
+namespace Android.Graphics.Pdf { class Empty { } }

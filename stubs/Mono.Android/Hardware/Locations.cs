@@ -7,7 +7,7 @@ using Android.OS;
 
 namespace Android.Locations
 {
-    public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+    public enum Availability { Available = 2 }
     public interface ILocationListener
     {
         void OnLocationChanged(Location location);
@@ -17,8 +17,6 @@ namespace Android.Locations
     }
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public double Altitude { get; set; }
@@ -65,7 +63,7 @@ namespace Android.Locations
                 {
                     if (first)
                         l.OnStatusChanged(GpsProvider, Availability.Available, null);
-                    l.OnLocationChanged(new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
+                    l.OnLocationChanged(new Location { Latitude = latitude, Longitude = longitude, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() });
                 }
             });
         }

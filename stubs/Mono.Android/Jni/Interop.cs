@@ -17,23 +17,14 @@ namespace Java.Interop
     public struct JniArgumentValue
     {
         internal long V;
-        internal double D;
         public JniArgumentValue(IntPtr value) { V = (long)value; }
         public JniArgumentValue(bool value) { V = value ? 1 : 0; }
-        public JniArgumentValue(sbyte value) { V = value; }
-        public JniArgumentValue(char value) { V = value; }
-        public JniArgumentValue(short value) { V = value; }
-        public JniArgumentValue(int value) { V = value; }
-        public JniArgumentValue(long value) { V = value; }
-        public JniArgumentValue(float value) { D = value; }
-        public JniArgumentValue(double value) { D = value; }
     }
 
     public sealed class JniType
     {
         internal readonly Type Type;
-        internal JniType(string name, Type type) { Name = name; Type = type; PeerReference = new JniObjectReference(JNIEnv.Add(type)); }
-        public string Name { get; }
+        internal JniType(Type type) { Type = type; PeerReference = new JniObjectReference(JNIEnv.Add(type)); }
         public JniObjectReference PeerReference { get; }
 
         internal static JniType Load(string name, Type peer)
@@ -53,7 +44,7 @@ namespace Java.Interop
                 {
                 }
             }
-            return new JniType(name, t ?? throw new TypeLoadException("java.lang.NoClassDefFoundError: " + name));
+            return new JniType(t ?? throw new TypeLoadException("java.lang.NoClassDefFoundError: " + name));
         }
     }
 
@@ -99,7 +90,7 @@ namespace Java.Interop
             for (int i = 0; i < ps.Length; i++)
             {
                 var a = args[i];
-                var v = kinds[i] == 'L' ? JNIEnv.Get(new IntPtr(a.V)) : kinds[i] == 'Z' ? a.V != 0 : kinds[i] == 'F' || kinds[i] == 'D' ? a.D : (object)a.V;
+                var v = kinds[i] == 'L' ? JNIEnv.Get(new IntPtr(a.V)) : kinds[i] == 'Z' ? a.V != 0 : (object)a.V;
                 values[i] = v == null || ps[i].ParameterType.IsInstanceOfType(v) ? v : Convert.ChangeType(v, ps[i].ParameterType);
             }
             return values;

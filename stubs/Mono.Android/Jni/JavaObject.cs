@@ -8,7 +8,7 @@ using Java.Interop;
 
 namespace Java.Lang
 {
-    public class Object : IJavaObject, IDisposable
+    public class Object : IDisposable
     {
         public Object() { }
         public Object(IntPtr handle, JniHandleOwnership transfer) { SetHandle(handle, transfer); }
@@ -39,11 +39,6 @@ namespace Java.Lang
 
         public void Dispose()
         {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
             JNIEnv.DeleteLocalRef(Handle);
             Handle = IntPtr.Zero;
         }
@@ -62,14 +57,7 @@ namespace Java.Lang
 
         public static implicit operator Object(string value) { return Box(value); }
         public static implicit operator Object(int value) { return Box(value); }
-        public static implicit operator Object(long value) { return Box(value); }
-        public static implicit operator Object(bool value) { return Box(value); }
-        public static implicit operator Object(double value) { return Box(value); }
-        public static explicit operator string(Object value) { return value?.ToString(); }
         public static explicit operator bool(Object value) { return (bool)Unbox(value, typeof(bool)); }
-        public static explicit operator int(Object value) { return (int)Unbox(value, typeof(int)); }
-        public static explicit operator long(Object value) { return (long)Unbox(value, typeof(long)); }
-        public static explicit operator double(Object value) { return (double)Unbox(value, typeof(double)); }
     }
 
     class Value : Object
@@ -79,18 +67,12 @@ namespace Java.Lang
         public override string ToString() { return Convert.ToString(V, CultureInfo.InvariantCulture); }
     }
 
-    public interface ICharSequence
-    {
-        int Length();
-        char CharAt(int index);
-    }
+    public interface ICharSequence { }
 
-    public sealed class String : Object, ICharSequence
+    public sealed class String : Object
     {
         readonly string s;
         public String(string value) { s = value ?? ""; }
-        public int Length() { return s.Length; }
-        public char CharAt(int index) { return s[index]; }
         public override string ToString() { return s; }
     }
 
@@ -98,7 +80,6 @@ namespace Java.Lang
     {
         internal readonly Type Type;
         internal Class(Type type) { Type = type; }
-        public string Name => Type.FullName;
 
         public Reflect.Method GetMethod(string name, params Class[] parameterTypes)
         {
@@ -114,7 +95,6 @@ namespace Java.Lang.Reflect
     {
         readonly MethodInfo m;
         internal Method(MethodInfo method) { m = method; }
-        public string Name => m.Name;
 
         public Java.Lang.Object Invoke(Java.Lang.Object obj, params Java.Lang.Object[] args)
         {

@@ -7,12 +7,7 @@ using System.Runtime.ExceptionServices;
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
-
-    public interface IJavaObject
-    {
-        IntPtr Handle { get; }
-    }
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
 
     public static class JNIEnv
     {
@@ -92,11 +87,8 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
-        public RegisterAttribute(string name) { Name = name; }
-        public RegisterAttribute(string name, string signature, string connector) { Name = name; Signature = signature; Connector = connector; }
-        public string Name { get; }
-        public string Signature { get; set; }
-        public string Connector { get; set; }
+        public RegisterAttribute(string name) { }
+        public RegisterAttribute(string name, string signature, string connector) { }
         public bool DoNotGenerateAcw { get; set; }
     }
 

@@ -26,31 +26,9 @@ namespace Android.Webkit
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class JavascriptInterfaceAttribute : Attribute { }
 
-    public interface IWebResourceRequest
-    {
-        Android.Net.Uri Url { get; }
-        bool IsForMainFrame { get; }
-    }
-
-    public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8, UnsupportedScheme = -10, FileNotFound = -14 }
-
-    public class WebResourceError : Java.Lang.Object
-    {
-        internal WebResourceError(ClientError code, string description) { ErrorCode = code; Description = description; }
-        public ClientError ErrorCode { get; }
-        public string Description { get; }
-    }
-
-    public class WebResourceResponse : Java.Lang.Object
-    {
-        public WebResourceResponse(string mimeType, string encoding, int statusCode, string reasonPhrase, IDictionary<string, string> responseHeaders, Stream data)
-        {
-            MimeType = mimeType; StatusCode = statusCode; ReasonPhrase = reasonPhrase;
-        }
-        public string MimeType { get; }
-        public int StatusCode { get; }
-        public string ReasonPhrase { get; }
-    }
+    public interface IWebResourceRequest { }
+    public class WebResourceError : Java.Lang.Object { }
+    public class WebResourceResponse : Java.Lang.Object { }
 
     public class WebViewClient : Java.Lang.Object
     {
@@ -61,13 +39,9 @@ namespace Android.Webkit
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) { return false; }
     }
 
-    public class WebChromeClient : Java.Lang.Object { }
-
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
-        public bool DomStorageEnabled { get; set; }
-        public bool AllowFileAccess { get; set; } = true;
     }
 
     public class WebView : Android.Views.View
@@ -84,11 +58,9 @@ namespace Android.Webkit
         public WebView(Context context) : base(context) { NewEngine(); }
         public WebSettings Settings { get; } = new WebSettings();
         public WebViewClient WebViewClient { get; set; }
-        public WebChromeClient WebChromeClient { get; set; }
         public string Url { get; private set; }
         public string OriginalUrl { get; private set; }
         public void SetWebViewClient(WebViewClient client) { WebViewClient = client; }
-        public void SetWebChromeClient(WebChromeClient client) { WebChromeClient = client; }
         public void ClearCache(bool includeDiskFiles) { }
         internal override string ScreenText => Url;
 
@@ -109,7 +81,7 @@ namespace Android.Webkit
             {
                 OriginalUrl = Url = url;
                 NewEngine();
-                var request = new Request { Url = Android.Net.Uri.Parse(url) };
+                var request = new Request();
                 WebViewClient?.OnPageStarted(this, url, null);
                 try
                 {
@@ -119,16 +91,12 @@ namespace Android.Webkit
                 {
                     using (var s = new StreamReader(r.GetResponseStream()))
                         html = s.ReadToEnd();
-                    WebViewClient?.OnReceivedHttpError(this, request, new WebResourceResponse(r.ContentType, "utf-8", (int)r.StatusCode, r.StatusDescription, null, null));
+                    WebViewClient?.OnReceivedHttpError(this, request, new WebResourceResponse());
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     html = "";
-                    var status = (ex as WebException)?.Status;
-                    var code = ex.InnerException is NotSupportedException ? ClientError.UnsupportedScheme : url.StartsWith("file:") ? ClientError.FileNotFound : status == WebExceptionStatus.NameResolutionFailure ? ClientError.HostLookup
-                        : status == WebExceptionStatus.ConnectFailure ? ClientError.Connect : status == WebExceptionStatus.Timeout ? ClientError.Timeout
-                        : ClientError.Unknown;
-                    WebViewClient?.OnReceivedError(this, request, new WebResourceError(code, ex.Message));
+                    WebViewClient?.OnReceivedError(this, request, new WebResourceError());
                     return;
                 }
                 if (Settings.JavaScriptEnabled)
@@ -235,8 +203,7 @@ namespace Android.Webkit
                 Device.Print("[crash] " + ex.InnerException);
                 throw new JavaScriptException(engine.Intrinsics.Error, "Java exception was raised during method invocation: " + ex.InnerException.Message);
             }
-            return m.ReturnType == typeof(void) ? JsValue.Undefined : r is Java.Lang.Object j && bridges.ContainsValue(j) ? Wrap(j)
-                : r is Java.Lang.Object ? new JsString(r.ToString()) : JsValue.FromObject(engine, r);
+            return m.ReturnType == typeof(void) ? JsValue.Undefined : r is Java.Lang.Object j ? Wrap(j) : JsValue.FromObject(engine, r);
         }
 
         object Arg(Type t, JsValue v)
@@ -248,16 +215,12 @@ namespace Android.Webkit
             if (t.IsPrimitive)
             {
                 var d = TypeConverter.ToNumber(v);
-                return Convert.ChangeType(double.IsNaN(d) ? 0 : t == typeof(double) || t == typeof(float) ? d : Math.Truncate(d), t);
+                return Convert.ChangeType(double.IsNaN(d) ? 0 : Math.Truncate(d), t);
             }
             return typeof(Context).IsAssignableFrom(t) ? Context : null;
         }
 
-        sealed class Request : Java.Lang.Object, IWebResourceRequest
-        {
-            public Android.Net.Uri Url { get; set; }
-            public bool IsForMainFrame => true;
-        }
+        sealed class Request : Java.Lang.Object, IWebResourceRequest { }
     }
 }
 
