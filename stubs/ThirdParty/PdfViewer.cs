@@ -1,4 +1,4 @@
-// Stand-in for the PdfViewer binding (AndroidPdfViewer): Load reads the page count with PdfPig and raises the load and page events.
+// Stand-in for the PdfViewer binding (AndroidPdfViewer): Load reads the page count with PdfPig and raises the load and page events; a failed load raises neither.
 using System;
 using System.Net;
 using Android.Content;
@@ -35,8 +35,15 @@ namespace PdfViewer
             public void Load()
             {
                 int pages;
-                using (var doc = UglyToad.PdfPig.PdfDocument.Open(source()))
-                    pages = doc.NumberOfPages;
+                try
+                {
+                    using (var doc = UglyToad.PdfPig.PdfDocument.Open(source()))
+                        pages = doc.NumberOfPages;
+                }
+                catch (Exception)
+                {
+                    return; // a failed load goes to the error listener, which the app doesn't set
+                }
                 view.DocumentMeta = new DocumentMeta();
                 loaded?.Invoke(view, new LoadCompletedEventArgs());
                 pageChanged?.Invoke(view, new PageChangedEventArgs(page, pages));

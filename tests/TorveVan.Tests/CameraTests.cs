@@ -185,16 +185,17 @@ namespace TorveVan.Tests
         }
 
         [Fact]
-        public void CameraActivityShowsResizedPicture()
+        public void CameraActivityShowsPictureAtItsSize()
         {
             DeviceRun.Start(Page);
-            Device.Input("!camera " + Stripes());
-            Device.Input("!start com.torvevan.inkstone.CameraActivity");
-            Assert.True(Device.WaitFor("[activity] shown com.torvevan.inkstone.CameraActivity"));
-            Device.Idle();
-            var shown = Device.Invoke(() => ((Android.Graphics.Drawables.BitmapDrawable)Device.Top.FindViewById<Android.Widget.ImageView>(com.torvevan.inkstone.Resource.Id.imageView1).Drawable).Bitmap);
-            Assert.Equal(400, shown.Width);
-            Assert.Equal(400, shown.Height);
+            foreach (var size in new[] { new Size(800, 600), new Size(240, 240) })
+            {
+                Device.Input("!camera " + Png(g => { }, size.Width, size.Height));
+                Device.Input("!start com.torvevan.inkstone.CameraActivity");
+                Device.Idle();
+                var shown = Device.Invoke(() => ((Android.Graphics.Drawables.BitmapDrawable)Device.Top.FindViewById<Android.Widget.ImageView>(com.torvevan.inkstone.Resource.Id.imageView1).Drawable).Bitmap);
+                Assert.Equal(size, new Size(shown.Width, shown.Height));
+            }
         }
     }
 }

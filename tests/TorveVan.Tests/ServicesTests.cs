@@ -41,6 +41,11 @@ namespace TorveVan.Tests
             DeviceRun.Js($"Torvevan.System.loadPdfFromUri('file://{path}')");
             Assert.True(Device.WaitFor("[activity] shown Torvevan.DBPdfViewer"));
             Assert.Equal("report.pdf 1/3", Device.Invoke(() => Device.Top.Title));
+            Device.Input("!back");
+            DeviceRun.Js("Torvevan.System.loadPdfFromUri('file:///no/such.pdf')");
+            Device.Idle();
+            Assert.Equal("Torvevan.DBPdfViewer PdfViewer", Device.Invoke(() => Device.Top.GetType().FullName + " " + Device.Top.Title));
+            Assert.DoesNotContain(Device.Snapshot(), l => l.StartsWith("[crash]"));
         }
 
         [Fact]
@@ -131,7 +136,8 @@ namespace TorveVan.Tests
             DeviceRun.Start();
             var id = DeviceRun.Js("Torvevan.DeviceInfo.getDeviceId()");
             Assert.Equal("\"" + File.ReadAllText(Path.Combine(Device.DataDir, "android_id")).Trim() + "\"", id);
-            Assert.Equal("\"" + MainActivity.DeviceSN + "\"", DeviceRun.Js("Torvevan.DeviceInfo.getDeviceSN()"));
+            var sn = DeviceRun.Js("Torvevan.DeviceInfo.getDeviceSN()");
+            Assert.Equal("\"" + File.ReadAllText(Path.Combine(Device.DataDir, "serial")).Trim() + "\"", sn);
         }
 
         [Fact]

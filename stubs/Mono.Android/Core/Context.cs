@@ -180,6 +180,13 @@ namespace Android.Content
             var rows = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)).Select(c => new[] { (string)c["name"], (string)c["name"], (string)c["number"] }).ToList() : new List<string[]>();
             return new ListCursor(new[] { "display_name", "search_display_name", Android.Provider.ContactsContract.CommonDataKinds.Phone.Number }, rows);
         }
+        // The gallery holds one picture, the camera picture.
+        public Stream OpenInputStream(Android.Net.Uri uri)
+        {
+            if (uri?.ToString() != Android.Provider.MediaStore.Images.Media.ExternalContentUri + "/1")
+                throw new FileNotFoundException("No content provider: " + uri);
+            return File.OpenRead(Path.Combine(Device.DataDir, "camera.png"));
+        }
     }
 
     public static class ContentUris

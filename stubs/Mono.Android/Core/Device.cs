@@ -108,6 +108,18 @@ namespace Android.Host
         // The app's install folder (its CodeBase: test runners run a shadow copy without the resources beside it).
         public static string AppDir => Path.GetDirectoryName(new Uri(App.CodeBase).LocalPath);
 
+        // A value of this device's own, made once and kept in its data folder (android_id, serial).
+        internal static string Kept(string name, Func<string> make)
+        {
+            var file = Path.Combine(DataDir, name);
+            lock (typeof(Device))
+            {
+                if (!File.Exists(file))
+                    File.WriteAllText(file, make());
+                return File.ReadAllText(file).Trim();
+            }
+        }
+
         // The UI thread.
         public static bool IsUiThread => Thread.CurrentThread == ui;
 
@@ -383,7 +395,7 @@ namespace Android.Host
             else if ((intent.Action == Intent.ActionPick || intent.Action == Intent.ActionGetContent) && intent.Type?.StartsWith("image") != false && File.Exists(camera))
             {
                 data = new Intent();
-                data.SetData(Android.Net.Uri.Parse("file://" + camera));
+                data.SetData(ContentUris.WithAppendedId(Android.Provider.MediaStore.Images.Media.ExternalContentUri, 1));
                 result = Result.Ok;
             }
             else if (intent.Action != Android.Provider.MediaStore.ActionImageCapture && intent.Action != Intent.ActionPick && intent.Action != Intent.ActionGetContent)

@@ -24,7 +24,7 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Serial => "MONO0000000001";
+        public static string Serial => Device.Kept("serial", () => Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant());
         public static readonly string Manufacturer = "Mono", Model = "Mono Device", Hardware = "mono";
         public static class VERSION
         {
@@ -158,15 +158,7 @@ namespace Android.Provider
             public const string AndroidId = "android_id";
             public static string GetString(ContentResolver resolver, string name)
             {
-                if (name != AndroidId)
-                    return null;
-                var file = Path.Combine(Device.DataDir, "android_id");
-                lock (typeof(Secure))
-                {
-                    if (!File.Exists(file))
-                        File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 16));
-                    return File.ReadAllText(file).Trim();
-                }
+                return name == AndroidId ? Device.Kept("android_id", () => Guid.NewGuid().ToString("N").Substring(0, 16)) : null;
             }
         }
     }

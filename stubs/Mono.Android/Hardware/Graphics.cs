@@ -84,7 +84,6 @@ namespace Android.Graphics
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
         }
-        // Set OutWidth/OutHeight before a full decode scale to that size (the app's BitmapHelpers relies on it).
         public static Bitmap DecodeStream(Stream stream, Rect outPadding = null, Options opts = null)
         {
             D.Bitmap b;
@@ -101,9 +100,7 @@ namespace Android.Graphics
                         opts.OutHeight = img.Height;
                         return null;
                     }
-                    int w = img.Width, h = img.Height;
-                    if (opts != null && opts.OutWidth > 0 && opts.OutHeight > 0) { w = opts.OutWidth; h = opts.OutHeight; }
-                    b = w == img.Width && h == img.Height ? new D.Bitmap(img) : Bitmap.CreateScaledBitmap(new Bitmap(img), w, h, true).Image;
+                    b = new D.Bitmap(img);
                 }
             }
             catch (Exception)

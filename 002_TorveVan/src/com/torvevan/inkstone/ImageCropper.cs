@@ -44,7 +44,7 @@ namespace com.torvevan.inkstone
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            Bitmap bmp = resultCode == Result.Ok ? BitmapFactory.DecodeFile(picFile != null ? picFile.AbsolutePath : data.Data.Path) : null;
+            Bitmap bmp = resultCode != Result.Ok ? null : picFile != null ? BitmapFactory.DecodeFile(picFile.AbsolutePath) : BitmapFactory.DecodeStream(ContentResolver.OpenInputStream(data.Data));
             if (bmp == null)
             {
                 //取消

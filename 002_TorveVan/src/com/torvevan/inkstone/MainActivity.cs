@@ -11,7 +11,7 @@ namespace com.torvevan.inkstone
     [Activity(Label = "青石砚台", MainLauncher = true, Icon = "@drawable/icon")]
     public class MainActivity : Activity
     {
-        public static string DeviceSN = Build.Serial;
+        public static string DeviceSN => Build.Serial;
         public string HomeUrl = "";
         public string UId = "";
         public int Error = 0;
