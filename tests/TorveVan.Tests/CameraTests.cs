@@ -147,6 +147,17 @@ namespace TorveVan.Tests
                 Assert.Equal(new Size(80, 60), b.Size);
                 Assert.True(b.GetPixel(3, 30).R > 200);
             }
+            Device.Input("!camera " + Png(g => g.Clear(Color.Blue), 480, 640));
+            form = new Dictionary<string, string>();
+            url = Listen("ok 2", form);
+            DeviceRun.Js("Torvevan.System.Advance.pickingImage('cb', '" + url + "', '订单 8', 90, 160)");
+            Assert.True(Device.WaitFor("[console] cb ok 2", 10000));
+            Assert.False(Printed("[crash]"));
+            using (var b = Uploaded(form))
+            {
+                Assert.Equal(new Size(90, 160), b.Size);
+                Assert.True(b.GetPixel(3, 30).B > 200);
+            }
         }
 
         [Fact]

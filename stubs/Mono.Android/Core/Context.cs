@@ -185,7 +185,7 @@ namespace Android.Content
         {
             if (uri?.ToString() != Android.Provider.MediaStore.Images.Media.ExternalContentUri + "/1")
                 throw new FileNotFoundException("No content provider: " + uri);
-            return File.OpenRead(Path.Combine(Device.DataDir, "camera.png"));
+            return new MemoryStream(File.ReadAllBytes(Path.Combine(Device.DataDir, "camera.png")));
         }
     }
 
