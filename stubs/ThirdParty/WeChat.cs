@@ -126,7 +126,7 @@ namespace Com.Tencent.MM.Opensdk.Openapi
         {
             Device.Print("[wechat] " + req.GetType().FullName.Split('.').Last().Replace('+', '.') + Describe(req, ""));
             var entry = Device.App.GetType("torvevan.android.webview.noo.wxapi." + (req.Type == 5 ? "WXPayEntryActivity" : "WXEntryActivity"));
-            var intent = new Intent(context, entry);
+            var intent = new Intent(context, entry).SetFlags(ActivityFlags.NewTask);
             intent.PutExtra("_wxapi_command_type", req.Type);
             intent.PutExtra("_wxapi_baseresp_errcode", -2);
             context.StartActivity(intent);

@@ -114,6 +114,21 @@ namespace TorveVan.Tests
         }
 
         [Fact]
+        public void BarCodeScanSurvivesFlashBeforeTheCameraAndGoingAway()
+        {
+            DeviceRun.Start(Page);
+            DeviceRun.Js("Torvevan.System.Advance.barCodeScan('cb')");
+            Device.Input("!tap btnFlash");
+            Assert.True(Device.WaitFor("[camera] torch on"));
+            Device.Input("!start Torvevan.ImageIdentifyActivity");
+            Device.Input("!wait 300");
+            Device.Input("!back");
+            Device.Input("!camera " + Code(BarcodeFormat.QR_CODE, "back again"));
+            Assert.True(Device.WaitFor("[console] cb back again", 10000));
+            Assert.False(Printed("[crash]"));
+        }
+
+        [Fact]
         public void Take2PickImageUploadsCentreCroppedPicture()
         {
             DeviceRun.Start(Page);
@@ -176,6 +191,7 @@ namespace TorveVan.Tests
         public void GpsFixesReachCallbacksUntilMainActivityStops()
         {
             DeviceRun.Start(Page);
+            Device.Invoke(() => System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"));
             Assert.Equal("1", DeviceRun.Js("dbfxsystemlocation.registerReceiveGPS('st', 'loc')"));
             Device.Input("!geo 30.27 120.15");
             Assert.True(Device.WaitFor("[console] st gps Available"));
@@ -196,16 +212,17 @@ namespace TorveVan.Tests
         }
 
         [Fact]
-        public void CameraActivityShowsPictureAtItsSize()
+        public void CameraActivityShowsPictureSampledDownToFit()
         {
             DeviceRun.Start(Page);
-            foreach (var size in new[] { new Size(800, 600), new Size(240, 240) })
+            foreach (var size in new[] { new Size(800, 600), new Size(240, 240), new Size(1600, 1200) })
             {
                 Device.Input("!camera " + Png(g => { }, size.Width, size.Height));
                 Device.Input("!start com.torvevan.inkstone.CameraActivity");
                 Device.Idle();
                 var shown = Device.Invoke(() => ((Android.Graphics.Drawables.BitmapDrawable)Device.Top.FindViewById<Android.Widget.ImageView>(com.torvevan.inkstone.Resource.Id.imageView1).Drawable).Bitmap);
-                Assert.Equal(size, new Size(shown.Width, shown.Height));
+                // Sampled down to fit 400x400: 1600x1200 by 1200 / 400 = 3, rounded down to 2.
+                Assert.Equal(size.Width > 800 ? new Size(800, 600) : size, new Size(shown.Width, shown.Height));
             }
         }
     }

@@ -44,6 +44,12 @@ namespace TorveVan.Tests
             });
         }
 
+        // Which of bond, unbond and set default are enabled, e.g. "-++".
+        static string Buttons()
+        {
+            return Device.Invoke(() => string.Concat(new[] { "btnBound", "btnCancelBound", "BntSetDetault" }.Select(id => Device.Top.FindViewById<Button>(Device.IdOf("Id", id)).Enabled ? "+" : "-")));
+        }
+
         static int Rows()
         {
             return Device.Invoke(() => Device.Top.FindViewById<ListView>(Device.IdOf("Id", "lvwDevs")).Adapter.Count);
@@ -62,10 +68,11 @@ namespace TorveVan.Tests
             Device.Idle();
             Assert.Equal("Counter|" + Printer + "|未配对|", Row(1));
             Device.Input("!item lvwDevs 1");
+            Assert.Equal("+--", Buttons());
             Device.Input("!tap btnBound");
             Device.Idle();
             Assert.Equal("Counter|" + Printer + "|已配对|", Row(1));
-            Device.Input("!item lvwDevs 1");
+            Assert.Equal("-++", Buttons());
             Device.Input("!tap BntSetDetault");
             Device.Idle();
             Assert.Equal(Printer, InkstoneConfig.GetConfiguration("DefaultBluetoothDevice", ""));
@@ -74,7 +81,11 @@ namespace TorveVan.Tests
             Device.Input("!tap btnCancelBound");
             Device.Idle();
             Assert.Equal("Kitchen|AA:BB:CC:DD:EE:01|未配对|", Row(0));
+            Assert.Equal("+--", Buttons());
             Assert.Contains("\"bond\": \"None\"", File.ReadAllText(Path.Combine(Device.DataDir, "bluetooth.json")));
+            Device.Input("!back");
+            Assert.True(Device.WaitFor("[activity] finished Torvevan.BTExplorerActivity"));
+            Assert.DoesNotContain(Device.Snapshot(), l => l.StartsWith("[leak]"));
         }
 
         [Fact]
@@ -124,6 +135,16 @@ namespace TorveVan.Tests
             Assert.Equal(new byte[] { GS, 0x76, 0x30, 0, 44, 0, 0, 1 }, data.Take(8));
             Assert.Contains(data.Skip(8), b => b != 0);
             Assert.Contains(data.Skip(8), b => b == 0);
+        }
+
+        [Fact]
+        public void PrintHtmlByBTTwiceQuicklyPrintsEachOnceWithTheTextAfterAHash()
+        {
+            DeviceRun.Start(setup: () => Paired());
+            DeviceRun.Js("Torvevan.Printing.printHtmlByBT('<h1>#42</h1>', '', ''); Torvevan.Printing.printHtmlByBT('<h1>#43</h1>', '', '')");
+            Device.Input("!wait 1500");
+            Assert.Equal(2, Device.Snapshot().Count(l => l.StartsWith("[bluetooth] " + (8 + 44 * 256) + " bytes")));
+            Assert.Contains(Received().Skip(8), b => b != 0);
         }
 
         [Fact]

@@ -81,6 +81,7 @@ namespace TorveVan.Tests
             DeviceRun.Js($"Torvevan.Login.UShare('T4', 'D4', '{pic}', 'https://a.example/v', '2')");
             Assert.True(Device.WaitFor("https://a.example/v"));
             Assert.StartsWith("[intent]", Device.Snapshot().Last(l => l.Contains("https://a.example/v")));
+            Assert.Contains("android.intent.extra.STREAM=" + pic + ";", Line("[intent]"));
             DeviceRun.Js("Torvevan.Login.NavToMiniProgram('gh_1', 'pages/a?x=1', 'ext')");
             Assert.True(Device.WaitFor("[wechat] WXLaunchMiniProgram.Req UserName=gh_1 Path=pages/a?x=1 ExtData=ext"));
         }
@@ -105,11 +106,14 @@ namespace TorveVan.Tests
         [Fact]
         public void WXLoginSendsAuthAndTheEntryTakesTheAnswer()
         {
-            DeviceRun.Start();
+            DeviceRun.Start(Page);
             DeviceRun.Js("Torvevan.Login.WXLogin('done')");
             Assert.True(Device.WaitFor("[wechat] SendAuth.Req Scope=snsapi_userinfo State="));
             Assert.True(Device.WaitFor(EntryShown));
             Assert.True(Device.WaitFor("[activity] finished torvevan.android.webview.noo.wxapi.WXEntryActivity", 30000));
+            // The login server can't be reached: the page is told so.
+            Assert.True(Device.WaitFor("[console] done \""));
+            Assert.True(Device.WaitFor("[toast] System.Net.WebException"));
         }
 
         [Fact]

@@ -116,6 +116,15 @@ namespace TorveVan.Tests
         }
 
         [Fact]
+        public void FailedImageOnAGoodPageOpensNoNetConnect()
+        {
+            var app = DeviceRun.Start();
+            Load(app, DeviceRun.Page("<img src=\"" + Bad + "logo.png\"><script>console.log('with image')</script>"));
+            Assert.True(Device.WaitFor("[console] with image"));
+            Assert.Equal(0, Count("NetConnectActivity"));
+        }
+
+        [Fact]
         public void FailedLoadWithUserIdStaysOnMain()
         {
             var app = DeviceRun.Start();
@@ -131,6 +140,10 @@ namespace TorveVan.Tests
             DeviceRun.Start();
             Js("location.href = 'tel:10086'");
             Assert.True(Device.WaitFor("[intent] android.intent.action.VIEW tel:10086"));
+            Js("location.href = 'intent:#Intent;component=torvevan.android.webview.noo/Torvevan.ImageIdentifyActivity;end'");
+            Device.Idle();
+            Assert.Equal(1, Count("[intent] android.intent.action.VIEW tel:10086"));
+            Assert.Equal(0, Count("ImageIdentifyActivity"));
             var url = Serve("<script>console.log('second page')</script>");
             Js("location.href = '" + url + "'");
             Assert.True(Device.WaitFor("[console] second page"));
@@ -222,6 +235,8 @@ namespace TorveVan.Tests
             Assert.Equal("1", Js("Torvevan.System.saveConfiguration('shop', '{\"n\":\"茶\"}')"));
             Assert.Equal("{\"n\":\"茶\"}", File.ReadAllText(Path.Combine(Device.DataDir, "files", "shop.cfg")));
             Assert.Equal("{\"n\":\"茶\"}", JsonConvert.DeserializeObject<string>(Js("Torvevan.System.loadConfiguration('shop')")));
+            Js("Torvevan.System.saveConfiguration('big', Array(3001).join('茶'))");
+            Assert.Equal(new string('茶', 3000), JsonConvert.DeserializeObject<string>(Js("Torvevan.System.loadConfiguration('big')")));
         }
 
         [Fact]
@@ -248,8 +263,8 @@ namespace TorveVan.Tests
         public void GetContractsListsContactsWithNumbers()
         {
             DeviceRun.Start();
-            File.WriteAllText(Path.Combine(Device.DataDir, "contacts.json"), "[{\"name\":\"Ann\",\"number\":\"123\"},{\"name\":\"Bo\"},{\"name\":\"Cy\",\"number\":\"789\"}]");
-            Assert.Equal("[{\"Name\":\"Ann\",\"PhoneNumber\":\"123\"},{\"Name\":\"Cy\",\"PhoneNumber\":\"789\"}]", JsonConvert.DeserializeObject<string>(Js("Torvevan.System.getContracts()")));
+            File.WriteAllText(Path.Combine(Device.DataDir, "contacts.json"), "[{\"name\":\"Ann\",\"number\":\"123\"},{\"name\":\"Bo\"},{\"name\":\"Cy \\\"C\\\" \\\\ 2\",\"number\":\"789\"}]");
+            Assert.Equal("[{\"Name\":\"Ann\",\"PhoneNumber\":\"123\"},{\"Name\":\"Cy \\\"C\\\" \\\\ 2\",\"PhoneNumber\":\"789\"}]", JsonConvert.DeserializeObject<string>(Js("Torvevan.System.getContracts()")));
         }
 
         [Fact]

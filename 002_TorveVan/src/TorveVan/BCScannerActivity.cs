@@ -120,6 +120,7 @@ namespace Torvevan
             //获取权限后处理
             if (grantResults.Length > 0 && grantResults[0] == Android.Content.PM.Permission.Granted)   
             {
+                CameraPermission = true;
                 InitializeCamera();
              
             }
@@ -148,11 +149,10 @@ namespace Torvevan
         ImageView btnFlash = null;
         private void BtnFlash_Click(object sender, EventArgs e)
         {
-            // The workers pause while the camera is reopened with the new flash mode. This needs
-            // InitializeCamera to have run once already, because thd and thdCapture are created
-            // there.
-            thd.Suspend();
-            thdCapture.Suspend();
+            // The workers pause while the camera is reopened with the new flash mode. Before
+            // InitializeCamera has run there are no workers yet, and it creates them.
+            thd?.Suspend();
+            thdCapture?.Suspend();
 
 
             FlashState = !FlashState;
@@ -181,7 +181,7 @@ namespace Torvevan
         /// <summary>
         /// Opens camera 0 from scratch and releases any earlier instance first. It sets the preview
         /// and picture sizes and binds the preview to tvPreview. It starts the two worker threads
-        /// on the first call and resumes them after that.
+        /// when none are running and resumes them after the flash button suspended them.
         /// </summary>
         private void InitializeCamera()
         {
@@ -294,10 +294,11 @@ namespace Torvevan
                 camera.AutoFocus(AFC);
 
                 // 开启扫码线程
-                if (thdCapture == null)
+                if (thdCapture == null || !StartScaning)
                 {
-                    // The threads are created only once per activity; later calls resume the
-                    // suspended pair.
+                    // The threads are created on the first call and again after the surface was
+                    // destroyed, which ended them; the flash button's call resumes the suspended pair.
+                    StartScaning = true;
                     thdCapture = new Thread(CaptureImage);
                     thdCapture.IsBackground = true;
                     thdCapture.Start();
@@ -326,7 +327,7 @@ namespace Torvevan
             }
             catch (Exception)
             {
-                Android.Widget.Toast.MakeText(this, "相机初始化失败！", ToastLength.Long);
+                Android.Widget.Toast.MakeText(this, "相机初始化失败！", ToastLength.Long).Show();
             }
         }
 

@@ -26,13 +26,14 @@ namespace Torvevan
         List<BluetoothDevice> Devs = new List<BluetoothDevice>();
         BTDevAdapter DevAdapter = null;
         BluetoothAdapter adapter = null;
-        BluetoothDevice CurrentDevice = null;
+        internal BluetoothDevice CurrentDevice = null;
         Button btnCancelBound = null;
         Button btnBound = null;
         Button bntSetDetault = null;
         ListView lvwDevs = null;
         string DefaultDevice = "";
         Android.Views.View CurrentView = null;
+        Receiver receiver = null;
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
@@ -69,16 +70,21 @@ namespace Torvevan
             lvwDevs.ItemClick += LvwDevs_ItemClick;
             lvwDevs.Adapter = DevAdapter;
             DevAdapter.lvwDevs = lvwDevs;
-            var receiver = new Receiver(DevAdapter);
+            receiver = new Receiver(DevAdapter);
             IntentFilter filter = new IntentFilter(BluetoothDevice.ActionFound);
             this.RegisterReceiver(receiver, filter);
-            filter = new IntentFilter(BluetoothDevice.ActionClassChanged);
+            filter = new IntentFilter(BluetoothDevice.ActionBondStateChanged);
             this.RegisterReceiver(receiver, filter);
             filter = new IntentFilter(BluetoothAdapter.ActionDiscoveryFinished);
             this.RegisterReceiver(receiver, filter);
             btnCancelBound.Enabled = false;
             bntSetDetault.Enabled = false;
             btnBound.Enabled = false;
+        }
+        protected override void OnDestroy()
+        {
+            UnregisterReceiver(receiver);
+            base.OnDestroy();
         }
         private void BtnBack_Click(object sender, System.EventArgs e)
         {
@@ -102,7 +108,7 @@ namespace Torvevan
 
         }
         //设置"取消配对","设为默认","绑定配对"按钮的可用性
-        void SetState()
+        internal void SetState()
         {
             
                 if (CurrentDevice.BondState == Bond.Bonded)
@@ -206,6 +212,8 @@ namespace Torvevan
             {
                 BluetoothDevice device = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
                 devAdapter.lvwDevs.Adapter = devAdapter;
+                if (context is BTExplorerActivity activity && activity.CurrentDevice?.Address == device.Address)
+                    activity.SetState();
             }
 
         }

@@ -59,7 +59,7 @@ namespace Torvevan
 
 
                 Logs.Log("IMEI:" + e.ToString());
-                Toast.MakeText(context, e.Message, ToastLength.Long);
+                Toast.MakeText(context, e.Message, ToastLength.Long).Show();
 
             }
             return IMEI;

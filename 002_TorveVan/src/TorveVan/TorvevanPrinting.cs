@@ -46,9 +46,10 @@ namespace Torvevan
             MainActivity.RunOnUiThread(() => {
                 var w = MainActivity.PrintWebView;
                 w.Visibility = Android.Views.ViewStates.Visible;
-                w.LoadData("<html><body>"+ html + " </body></html>", "text/html", "GBK");
+                w.LoadDataWithBaseURL(null, "<html><body>"+ html + " </body></html>", "text/html", "GBK", null);
 
             });
+            System.Threading.Timer tm = null;
             tm = new System.Threading.Timer(delegate (object state)
             {
                 tm.Dispose();
@@ -66,18 +67,29 @@ namespace Torvevan
 
                         if (device != null)
                         {
-                            BluetoothSocket socket = null;
+                            //连接打印机会阻塞，不在UI线程上进行
+                            System.Threading.Tasks.Task.Run(() =>
+                            {
+                                BluetoothSocket socket = null;
+                                try
+                                {
+                                    socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB"));
+                                    socket.Connect();
 
+                                    byte[] data = PrinterCmdUtils.bmpToByte(bitMap);
 
-                            socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB"));
-                            socket.Connect();
-
-                            byte[] data = PrinterCmdUtils.bmpToByte(bitMap);
-
-                            socket.OutputStream.Write(data, 0, data.Length);
-
-                            socket.Close();
-
+                                    socket.OutputStream.Write(data, 0, data.Length);
+                                }
+                                catch (Exception ex)
+                                {
+                                    System.Console.WriteLine(ex.ToString());
+                                    MainActivity.RunOnUiThread(() => Toast.MakeText(context, "打印时发生错误!", ToastLength.Long).Show());
+                                }
+                                finally
+                                {
+                                    socket?.Close();
+                                }
+                            });
                         }
                         else
                         {
@@ -106,39 +118,45 @@ namespace Torvevan
 
 
                     socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB"));
-                    socket.Connect();
-
-                    var gl = new List<string>();
-                    gl.Add(text);
-                    gl = ApplyFormat(gl, "~F0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(0x00)));
-                    gl = ApplyFormat(gl, "~F17", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(17)));
-                    gl = ApplyFormat(gl, "~F34", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(34)));
-                    gl = ApplyFormat(gl, "~F51", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(51)));
-                    gl = ApplyFormat(gl, "~F68", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(68)));
-                    gl = ApplyFormat(gl, "~F85", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(85)));
-                    gl = ApplyFormat(gl, "~F102", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(102)));
-                    gl = ApplyFormat(gl, "~F119", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(119)));
-                    gl = ApplyFormat(gl, "~FC", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetSmall()));
-                    gl = ApplyFormat(gl, "~A0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignLeft()));
-                    gl = ApplyFormat(gl, "~A1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignCenter()));
-                    gl = ApplyFormat(gl, "~A2", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignRight()));
-                    gl = ApplyFormat(gl, "~B1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.boldOn()));
-                    gl = ApplyFormat(gl, "~B0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.boldOff()));
-                    gl = ApplyFormat(gl, "~C0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.feedPaperCutAll()));
-                    gl = ApplyFormat(gl, "~C1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.feedPaperCutPartial()));
-                    gl = ApplyFormat(gl, "~NL", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.nextLine(1)));
-
-                    foreach (var cmdstr in gl)
+                    try
                     {
-                        byte[] data = System.Text.Encoding.UTF8.GetBytes(cmdstr);
+                        socket.Connect();
 
-                        System.Console.WriteLine(BytesToHex(data));
+                        var gl = new List<string>();
+                        gl.Add(text);
+                        gl = ApplyFormat(gl, "~F0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(0x00)));
+                        gl = ApplyFormat(gl, "~F17", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(17)));
+                        gl = ApplyFormat(gl, "~F34", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(34)));
+                        gl = ApplyFormat(gl, "~F51", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(51)));
+                        gl = ApplyFormat(gl, "~F68", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(68)));
+                        gl = ApplyFormat(gl, "~F85", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(85)));
+                        gl = ApplyFormat(gl, "~F102", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(102)));
+                        gl = ApplyFormat(gl, "~F119", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetBig(119)));
+                        gl = ApplyFormat(gl, "~FC", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.fontSizeSetSmall()));
+                        gl = ApplyFormat(gl, "~A0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignLeft()));
+                        gl = ApplyFormat(gl, "~A1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignCenter()));
+                        gl = ApplyFormat(gl, "~A2", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.alignRight()));
+                        gl = ApplyFormat(gl, "~B1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.boldOn()));
+                        gl = ApplyFormat(gl, "~B0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.boldOff()));
+                        gl = ApplyFormat(gl, "~C0", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.feedPaperCutAll()));
+                        gl = ApplyFormat(gl, "~C1", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.feedPaperCutPartial()));
+                        gl = ApplyFormat(gl, "~NL", PrinterCmdUtils.byte2Chars(PrinterCmdUtils.nextLine(1)));
+
+                        foreach (var cmdstr in gl)
+                        {
+                            byte[] data = System.Text.Encoding.UTF8.GetBytes(cmdstr);
+
+                            System.Console.WriteLine(BytesToHex(data));
                         
-                        socket.OutputStream.Write(data, 0, data.Length);
-                        socket.OutputStream.Flush();
+                            socket.OutputStream.Write(data, 0, data.Length);
+                            socket.OutputStream.Flush();
 
+                        }
                     }
-                    socket.Close();
+                    finally
+                    {
+                        socket.Close();
+                    }
 
                 }
                 else
@@ -166,7 +184,7 @@ namespace Torvevan
             var gl2 = new List<string>();
             for (int i = 0; i < gl.Count; i++)
             {
-                var a = gl[i].Replace(tag, Convert.ToChar(176).ToString()).Split(Convert.ToChar(176));
+                var a = gl[i].Split(tag);
                 for (int j = 0; j < a.Length; j++)
                 {
                     var sub = a[j];

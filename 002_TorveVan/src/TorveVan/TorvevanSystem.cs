@@ -148,6 +148,7 @@ namespace Torvevan
             catch (Exception ex)
             {
                 Logs.Log(ex.ToString());
+                return 0;
             }
 
             return 1;
@@ -170,11 +171,11 @@ namespace Torvevan
                 Logs.Log("Get Configuration! " + DateTime.Now.ToString());
                 var filename = name + ".cfg";
                 var fs = context.OpenFileInput(filename);
-                byte[] byteArray = new byte[8000];
+                var data = new System.IO.MemoryStream();
 
-                var len = fs.Read(byteArray, 0, byteArray.Length);
+                fs.CopyTo(data);
                 fs.Close();
-                content = Encoding.UTF8.GetString(byteArray, 0, len);
+                content = Encoding.UTF8.GetString(data.ToArray());
                 Logs.Log(content);
             }
             catch (Exception ex)
@@ -220,7 +221,7 @@ namespace Torvevan
             Android.Net.Uri uri = Android.Net.Uri.Parse("smsto:" + Phone);
             Intent it = new Intent(Intent.ActionSendto, uri);
             it.PutExtra("sms_body", Message);
-            context.StartActivity(it);
+            MainActivity.StartActivity(it);
         }
 
         /// <summary>
@@ -256,7 +257,7 @@ namespace Torvevan
                     else
                     {
                         //将名称以及电话号码加入到联系人列表中
-                        sb.Append(lmjson + "{\"Name\":\"" + name + "\",\"PhoneNumber\":\"" + number + "\"}");
+                        sb.Append(lmjson + "{\"Name\":" + Newtonsoft.Json.JsonConvert.SerializeObject(name) + ",\"PhoneNumber\":" + Newtonsoft.Json.JsonConvert.SerializeObject(number) + "}");
                         lmjson = ",";
                     }
                 }

@@ -92,7 +92,7 @@ namespace Torvevan
             }
             catch (Exception e)
             {
-                Android.Widget.Toast.MakeText(context, e.ToString(), ToastLength.Long);
+                Android.Widget.Toast.MakeText(context, e.ToString(), ToastLength.Long).Show();
             }
         }
         [Java.Interop.Export("setScreenOrientation")]
@@ -108,7 +108,7 @@ namespace Torvevan
             }
             catch (Exception e)
             {
-                Android.Widget.Toast.MakeText(context, e.ToString(), ToastLength.Long);
+                Android.Widget.Toast.MakeText(context, e.ToString(), ToastLength.Long).Show();
             }
         }
 

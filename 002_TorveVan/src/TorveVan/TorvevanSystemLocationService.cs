@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
@@ -70,7 +71,7 @@ namespace Torvevan
             lm = (LocationManager)context.GetSystemService(Context.LocationService);
             bool gps_enabled = lm.IsProviderEnabled(LocationManager.GpsProvider);
 
-            if (gps_enabled)
+            if (gps_enabled && CheckPermissions(false).Result)
             {
                 lm = (LocationManager)context.GetSystemService(Context.LocationService);
                 lm.RequestLocationUpdates(LocationManager.NetworkProvider, 2000, 1, this);
@@ -112,9 +113,9 @@ namespace Torvevan
         public void OnLocationChanged(Location location)
         {
             currentLocation = location;
-            currentLocationStr = "{\"latitude\":" + currentLocation.Latitude.ToString() + ",\"longitude\":" 
-                + currentLocation.Longitude.ToString() + ",\"speed\":" + currentLocation.Speed.ToString()
-                + ",\"accuracy\":" + currentLocation.Accuracy.ToString() + ",\"altitude\":" + currentLocation.Altitude.ToString()
+            currentLocationStr = "{\"latitude\":" + currentLocation.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"longitude\":" 
+                + currentLocation.Longitude.ToString(CultureInfo.InvariantCulture) + ",\"speed\":" + currentLocation.Speed.ToString(CultureInfo.InvariantCulture)
+                + ",\"accuracy\":" + currentLocation.Accuracy.ToString(CultureInfo.InvariantCulture) + ",\"altitude\":" + currentLocation.Altitude.ToString(CultureInfo.InvariantCulture)
                 + ",\"time\":" + currentLocation.Time.ToString() + "}";
             InvokeJsCallback(callBackGPSLocation, currentLocationStr);
             Logs.Log(currentLocationStr);

@@ -194,6 +194,7 @@ namespace Torvevan
                 intent.SetAction("android.intent.action.SEND");
                 intent.SetType("image/*");
                 var imgUri = Android.Net.Uri.Parse(thumImage);
+                intent.PutExtra(Intent.ExtraStream, imgUri);
                 intent.PutExtra("android.intent.extra.SUBJECT", title);
                 intent.PutExtra("android.intent.extra.TEXT", webpageUrl);
                 intent.SetFlags(ActivityFlags.NewTask);

@@ -61,7 +61,12 @@ namespace Android.Content
                 default: return null;
             }
         }
-        public virtual void StartActivity(Intent intent) { Device.StartActivity(this, intent, -1, null); }
+        public virtual void StartActivity(Intent intent)
+        {
+            if (!intent.Flags.HasFlag(ActivityFlags.NewTask))
+                throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag. Is this really what you want?");
+            Device.StartActivity(this, intent, -1, null);
+        }
         public virtual ComponentName StartService(Intent intent)
         {
             Device.StartService(intent);
@@ -72,6 +77,7 @@ namespace Android.Content
             Device.RegisterReceiver(receiver, filter, this);
             return null;
         }
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) { Device.UnregisterReceiver(receiver); }
     }
 
     public class ContextWrapper : Context
@@ -104,8 +110,9 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW", ActionCall = "android.intent.action.CALL", ActionDial = "android.intent.action.DIAL", ActionSendto = "android.intent.action.SENDTO", ActionSend = "android.intent.action.SEND",
             ActionPick = "android.intent.action.PICK", ActionGetContent = "android.intent.action.GET_CONTENT", ActionChooser = "android.intent.action.CHOOSER", ActionBootCompleted = "android.intent.action.BOOT_COMPLETED",
-            ExtraIntent = "android.intent.extra.INTENT", ExtraTitle = "android.intent.extra.TITLE";
+            ExtraIntent = "android.intent.extra.INTENT", ExtraTitle = "android.intent.extra.TITLE", ExtraStream = "android.intent.extra.STREAM";
         internal Type ComponentType;
+        internal ActivityFlags Flags;
         string type;
         Android.Net.Uri data;
         public Intent() { }
@@ -120,7 +127,7 @@ namespace Android.Content
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri uri) { data = uri; type = null; return this; }
         public Intent SetType(string mimeType) { type = mimeType; data = null; return this; }
-        public Intent SetFlags(ActivityFlags flags) { return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddCategory(string category) { return this; }
         public Intent SetComponent(ComponentName component) { ComponentType = null; return this; }
         Intent Put(string name, object value) { Extras.Map[name] = value; return this; }
@@ -136,7 +143,7 @@ namespace Android.Content
             return new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
         }
 
-        // "intent:<data>#Intent;action=..;scheme=..;S.key=..;end" or any other uri, which views it.
+        // "intent:<data>#Intent;action=..;scheme=..;component=<package>/<class>;S.key=..;end" or any other uri, which views it.
         public static Intent ParseUri(string uri, IntentUriType flags)
         {
             if (!uri.StartsWith("intent:"))
@@ -152,6 +159,8 @@ namespace Android.Content
                     intent.Action = v;
                 else if (k == "scheme")
                     d = v + ":" + d;
+                else if (k == "component")
+                    intent.ComponentType = Device.FindType(v.Substring(v.IndexOf('/') + 1));
                 else if (k.StartsWith("S."))
                     intent.PutExtra(k.Substring(2), v);
                 else if (k.StartsWith("i."))
@@ -268,8 +277,14 @@ namespace Android.App
                 return;
             stopped = true;
             OnStop();
+            Device.Walk(Content, v => v.OnHidden());
         }
-        internal void Resume() { stopped = false; }
+        internal void Resume()
+        {
+            if (stopped)
+                Device.Walk(Content, v => v.OnShown());
+            stopped = false;
+        }
         protected internal virtual void OnCreate(Bundle savedInstanceState) { }
         protected internal virtual void OnStop() { }
         protected internal virtual void OnDestroy() { }

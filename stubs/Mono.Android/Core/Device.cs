@@ -91,7 +91,7 @@ namespace Android.Host
         public static Activity Launch()
         {
             var type = App.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            Application.Context.StartActivity(new Intent(Application.Context, type));
+            Application.Context.StartActivity(new Intent(Application.Context, type).SetFlags(ActivityFlags.NewTask));
             Idle();
             return Invoke(() => Stack.FirstOrDefault(a => a.GetType() == type));
         }
@@ -359,6 +359,8 @@ namespace Android.Host
             a.Stop();
             a.OnDestroy();
             Walk(a.Content, v => v.OnHidden());
+            foreach (var r in receivers.Where(r => r.Item3 == a).Select(r => r.Item1).Distinct())
+                Print("[leak] " + a.GetType().FullName + " has leaked IntentReceiver " + r.GetType().FullName + ". Are you missing a call to unregisterReceiver()?");
             receivers.RemoveAll(r => r.Item3 == a);
             foreach (var d in Dialogs.Where(d => d.Context == a).ToList())
                 Dialogs.Remove(d);
@@ -425,6 +427,11 @@ namespace Android.Host
             RunOnUi(() => receivers.Add(Tuple.Create(receiver, filter, context)));
         }
 
+        internal static void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            RunOnUi(() => receivers.RemoveAll(r => r.Item1 == receiver));
+        }
+
         internal static void SendBroadcast(Intent intent)
         {
             Post(() =>
@@ -475,7 +482,7 @@ namespace Android.Host
                     var type = FindType(arg);
                     if (type == null)
                         return "no class " + arg;
-                    Invoke(() => (Top ?? (Context)Application.Context).StartActivity(new Intent(Top ?? (Context)Application.Context, type)));
+                    Invoke(() => (Top ?? (Context)Application.Context).StartActivity(new Intent(Top ?? (Context)Application.Context, type).SetFlags(ActivityFlags.NewTask)));
                     break;
                 case "!boot":
                     SendBroadcast(new Intent(Intent.ActionBootCompleted));
@@ -523,7 +530,7 @@ namespace Android.Host
             return "";
         }
 
-        static void Walk(View v, Action<View> f)
+        internal static void Walk(View v, Action<View> f)
         {
             if (v == null)
                 return;

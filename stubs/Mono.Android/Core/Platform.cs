@@ -316,7 +316,10 @@ namespace Android.Speech { class Empty { } }
 namespace Android.Speech.Tts { class Empty { } }
 namespace Android.Nfc { class Empty { } }
 namespace Android.Nfc.Tech { class Empty { } }
-namespace Android.Util { class Empty { } }
+namespace Android.Util
+{
+    public class AndroidRuntimeException : Exception { public AndroidRuntimeException(string message) : base(message) { } }
+}
 namespace Android.Views.InputMethods { class Empty { } }
 namespace Android.Support.V4.Content.PM { class Empty { } }
 namespace Android.Support.V4.Widget { class Empty { } }

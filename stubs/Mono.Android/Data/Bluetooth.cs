@@ -129,7 +129,7 @@ namespace Android.Bluetooth
             {
                 return false;
             }
-            SetBond(Bond.None);
+            Device.Post(() => SetBond(Bond.None));
             return true;
         }
 

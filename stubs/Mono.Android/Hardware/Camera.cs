@@ -44,7 +44,12 @@ namespace Android.Hardware
         }
 
         Parameters parameters = new Parameters();
-        public static Camera Open(int cameraId) { return new Camera(); }
+        public static Camera Open(int cameraId)
+        {
+            if (!Device.Granted(Android.Manifest.Permission.Camera))
+                throw new InvalidOperationException("Fail to connect to camera service");
+            return new Camera();
+        }
         public Parameters GetParameters() { return parameters; }
         public void SetParameters(Parameters p)
         {

@@ -81,6 +81,7 @@ namespace Android.Graphics
         public class Options : Java.Lang.Object
         {
             public bool InJustDecodeBounds { get; set; }
+            public int InSampleSize { get; set; }
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
         }
@@ -100,7 +101,11 @@ namespace Android.Graphics
                         opts.OutHeight = img.Height;
                         return null;
                     }
-                    b = new D.Bitmap(img);
+                    // A sample size is rounded down to a power of 2; each side is divided by it.
+                    int sample = 1;
+                    while (opts != null && sample * 2 <= opts.InSampleSize)
+                        sample *= 2;
+                    b = new D.Bitmap(img, Math.Max(1, img.Width / sample), Math.Max(1, img.Height / sample));
                 }
             }
             catch (Exception)

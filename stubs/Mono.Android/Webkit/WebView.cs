@@ -26,7 +26,10 @@ namespace Android.Webkit
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class JavascriptInterfaceAttribute : Attribute { }
 
-    public interface IWebResourceRequest { }
+    public interface IWebResourceRequest
+    {
+        bool IsForMainFrame { get; }
+    }
     public class WebResourceError : Java.Lang.Object { }
     public class WebResourceResponse : Java.Lang.Object { }
 
@@ -50,6 +53,7 @@ namespace Android.Webkit
             "return typeof a=='object'&&a?JSON.stringify(a):String(a)}).join(' '))}};c.info=c.warn=c.error=c.debug=c.log;" +
             "Object.defineProperty(w.location={},'href',{get:u,set:function(v){g(String(v))}})})";
         static readonly Regex Scripts = new Regex(@"<script(?![^>]*\ssrc\s*=)[^>]*>([\s\S]*?)</script\s*>", RegexOptions.IgnoreCase);
+        static readonly Regex Sources = new Regex(@"<(?:img|script)\s[^>]*\bsrc\s*=\s*[""']([^""']+)[""']", RegexOptions.IgnoreCase);
         readonly Dictionary<string, Java.Lang.Object> bridges = new Dictionary<string, Java.Lang.Object>();
         Dictionary<Java.Lang.Object, JsObject> wrappers;
         Engine engine;
@@ -73,7 +77,13 @@ namespace Android.Webkit
             });
         }
 
-        public void LoadData(string data, string mimeType, string encoding) { Load("about:blank", () => data); }
+        // As a data: url: unless base64, %xx is decoded and a '#' starts the fragment, which is not shown.
+        public void LoadData(string data, string mimeType, string encoding)
+        {
+            Load("about:blank", () => encoding == "base64" ? Encoding.UTF8.GetString(Convert.FromBase64String(data)) : System.Uri.UnescapeDataString(data.Split('#')[0]));
+        }
+
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { Load(baseUrl ?? "about:blank", () => data); }
 
         void Load(string url, Func<string> fetch)
         {
@@ -81,7 +91,7 @@ namespace Android.Webkit
             {
                 OriginalUrl = Url = url;
                 NewEngine();
-                var request = new Request();
+                var request = new Request(true);
                 WebViewClient?.OnPageStarted(this, url, null);
                 try
                 {
@@ -98,6 +108,20 @@ namespace Android.Webkit
                     html = "";
                     WebViewClient?.OnReceivedError(this, request, new WebResourceError());
                     return;
+                }
+                // Sub-resources (img, script src): a failed load is reported for its own request.
+                foreach (Match m in Sources.Matches(html))
+                {
+                    try
+                    {
+                        if (System.Uri.TryCreate(new System.Uri(url), m.Groups[1].Value, out var src) && (src.Scheme == "http" || src.Scheme == "https" || src.Scheme == "file"))
+                            using (var c = new WebClient())
+                                c.DownloadData(src);
+                    }
+                    catch (WebException)
+                    {
+                        WebViewClient?.OnReceivedError(this, new Request(false), new WebResourceError());
+                    }
                 }
                 if (Settings.JavaScriptEnabled)
                     foreach (Match m in Scripts.Matches(html))
@@ -220,7 +244,11 @@ namespace Android.Webkit
             return typeof(Context).IsAssignableFrom(t) ? Context : null;
         }
 
-        sealed class Request : Java.Lang.Object, IWebResourceRequest { }
+        sealed class Request : Java.Lang.Object, IWebResourceRequest
+        {
+            internal Request(bool mainFrame) { IsForMainFrame = mainFrame; }
+            public bool IsForMainFrame { get; }
+        }
     }
 }
 

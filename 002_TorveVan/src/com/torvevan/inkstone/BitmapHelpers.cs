@@ -16,17 +16,18 @@ namespace com.torvevan.inkstone
         public static Android.Graphics.Bitmap LoadAndResizeBitmap(this string fileName, int width, int height)
         {
             BitmapFactory.Options options = new BitmapFactory.Options { InJustDecodeBounds = true };
+            BitmapFactory.DecodeFile(fileName, options);
 
             int outHeight = options.OutHeight;
             int outWidth = options.OutWidth;
             int inSampleSize = 1;
 
-            if (width != 0 && height != 0)
+            if (width != 0 && height != 0 && (outHeight > height || outWidth > width))
             {
-                options.OutHeight = height;
-                options.OutWidth = width;
+                inSampleSize = outWidth > outHeight ? outHeight / height : outWidth / width;
             }
 
+            options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
             Bitmap resizedBitmap = BitmapFactory.DecodeFile(fileName, options);
 
@@ -37,19 +38,25 @@ namespace com.torvevan.inkstone
         public static Android.Graphics.Bitmap ResizeBitmapStream(this Stream s, int width, int height)
         {
             BitmapFactory.Options options = new BitmapFactory.Options { InJustDecodeBounds = true };
+            //流只能读一次：先复制，读出尺寸后再从头解码
+            var ms = new MemoryStream();
+            s.CopyTo(ms);
+            ms.Position = 0;
+            BitmapFactory.DecodeStream(ms, new Rect(0, 0, 0, 0), options);
+            ms.Position = 0;
 
             int outHeight = options.OutHeight;
             int outWidth = options.OutWidth;
             int inSampleSize = 1;
 
-            if (width != 0 && height != 0)
+            if (width != 0 && height != 0 && (outHeight > height || outWidth > width))
             {
-                options.OutHeight = height;
-                options.OutWidth = width;
+                inSampleSize = outWidth > outHeight ? outHeight / height : outWidth / width;
             }
 
+            options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeStream(s, new Rect(0, 0, 0, 0), options);
+            Bitmap resizedBitmap = BitmapFactory.DecodeStream(ms, new Rect(0, 0, 0, 0), options);
             return resizedBitmap;
         }
     }

@@ -184,7 +184,7 @@ namespace com.torvevan.inkstone
 
             base.OnReceivedError(view, request, error);
 
-            if (Torvevan.JSIBaseClass.MainActivity.UId == "") {
+            if (request.IsForMainFrame && Torvevan.JSIBaseClass.MainActivity.UId == "") {
                 Error = 1;
                 Torvevan.JSIBaseClass.MainActivity.Error = 1;
                 if (Torvevan.JSIBaseClass.MainActivity.netConnectActivity == null)
@@ -221,7 +221,7 @@ namespace com.torvevan.inkstone
                     if (resolves.Count > 0)
                     {
                         view.Context.StartActivity(intent);
-
+                        return true;
                     }
 
 
@@ -235,6 +235,9 @@ namespace com.torvevan.inkstone
                 try
                 {
                     intent = Intent.ParseUri(url, IntentUriType.Scheme);
+                    intent.AddCategory("android.intent.category.BROWSABLE");
+                    intent.SetComponent(null);
+                    intent.Selector = null;
                     intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.SingleTop);
                     view.Context.StartActivity(intent);
                 }

@@ -12,21 +12,27 @@ namespace com.torvevan.inkstone
         {
             key = key ?? "";
             SQLiteDatabase db = SqlHelper.OpenDatabase("Inkstone.db");
-            if (SqlHelper.TableExisits(db, "InkstoneConfig") == false)
+            try
             {
-                db.ExecSQL("CREATE TABLE InkstoneConfig (KeyWord varchar(100) not null,Value varchar(500))");
-                db.ExecSQL("INSERT INTO InkstoneConfig(KeyWord,Value) VALUES (?,?)", new Java.Lang.Object[] { key, value ?? "" });
-            }
-            else
-            {
-                List<List<string>> datas = SqlHelper.ExecuteSqlData(db, "SELECT Value FROM InkstoneConfig WHERE KeyWord=?", new[] { key });
-                if (datas.Count > 0)
-                    db.ExecSQL("UPDATE  InkstoneConfig SET Value=? WHERE KeyWord=?", new Java.Lang.Object[] { value ?? "", key });
-                else {
+                if (SqlHelper.TableExisits(db, "InkstoneConfig") == false)
+                {
+                    db.ExecSQL("CREATE TABLE InkstoneConfig (KeyWord varchar(100) not null,Value varchar(500))");
                     db.ExecSQL("INSERT INTO InkstoneConfig(KeyWord,Value) VALUES (?,?)", new Java.Lang.Object[] { key, value ?? "" });
                 }
+                else
+                {
+                    List<List<string>> datas = SqlHelper.ExecuteSqlData(db, "SELECT Value FROM InkstoneConfig WHERE KeyWord=?", new[] { key });
+                    if (datas.Count > 0)
+                        db.ExecSQL("UPDATE  InkstoneConfig SET Value=? WHERE KeyWord=?", new Java.Lang.Object[] { value ?? "", key });
+                    else {
+                        db.ExecSQL("INSERT INTO InkstoneConfig(KeyWord,Value) VALUES (?,?)", new Java.Lang.Object[] { key, value ?? "" });
+                    }
+                }
             }
-            db.Close();
+            finally
+            {
+                db.Close();
+            }
         }
         public static string GetConfiguration(string key, string dvalue)
         {
@@ -51,7 +57,8 @@ namespace com.torvevan.inkstone
             }
             catch (System.Exception ex)
             {
-                Toast.MakeText(Torvevan.JSIBaseClass.MainActivity.BaseContext, ex.ToString(), ToastLength.Long);
+                db.Close();
+                Toast.MakeText(Torvevan.JSIBaseClass.MainActivity.BaseContext, ex.ToString(), ToastLength.Long).Show();
             }
             return dvalue;
         }

@@ -132,6 +132,7 @@ namespace com.torvevan.inkstone
 
             Logs.Log("深蓝消息服务 销毁");
             IsRuning = false;
+            uc.Close();
             base.OnDestroy();
         }
 

@@ -85,7 +85,7 @@ namespace com.torvevan.inkstone
                 {
                     var bitmap = BitmapFactory.DecodeFile(appLogoPath);
                     appLogo.SetImageBitmap(bitmap);
-                    logoH = bitmap.Height;
+                    logoH = bitmap?.Height ?? 0;
                 }
 
                 var url = this.BaseContext.CacheDir.Path + "\\Splash.png";

@@ -39,6 +39,7 @@ namespace com.torvevan.inkstone
             {
                 res = true;
             }
+            cursor.Close();
             return res;
         }
 
@@ -65,6 +66,7 @@ namespace com.torvevan.inkstone
                 table.Add(row);
                 cursor.MoveToNext();
             }
+            cursor.Close();
             return table;
         }
         //打开连接

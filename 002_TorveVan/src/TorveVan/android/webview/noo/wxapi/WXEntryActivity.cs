@@ -90,8 +90,8 @@ namespace torvevan.android.webview.noo.wxapi
         }
         /// <summary>
         /// Swaps the auth code at the login service and passes the raw response text to
-        /// WXSDK.LoginCallBack. The download blocks the calling thread. If the body is not valid
-        /// JSON, Parse throws and the callback is skipped.
+        /// WXSDK.LoginCallBack. The download blocks the calling thread. If the request fails or
+        /// the body is not valid JSON, the callback gets the error message as a string.
         /// </summary>
         private void RegisterUserInfo(string openid, string code, string appid)
         {
@@ -117,7 +117,8 @@ namespace torvevan.android.webview.noo.wxapi
             }
             catch (Exception e)
             {
-                Toast.MakeText(BaseContext, e.ToString(), ToastLength.Long);
+                Toast.MakeText(BaseContext, e.ToString(), ToastLength.Long).Show();
+                JSIBaseClass.InvokeJsCallback(WXSDK.LoginCallBack, JsonConvert.SerializeObject(e.Message));
 
             }
 
