@@ -14,7 +14,6 @@ namespace Torvevan
 {
     public class TorvevanPrinting : JSIBaseClass
     {
-        System.Threading.Timer tm = null;
         JSValue jsvalue = new JSValue();
         public TorvevanPrinting() : base() { }
         public TorvevanPrinting(WebView webv) : base()
