@@ -150,7 +150,7 @@ namespace Torvevan
                 byte[] result = new byte[array.Length];
                 for (int i = 0; i < array.Length; i++)
                 {
-                    result[i] = (byte)array[i];
+                    result[i] = array[i];
                 }
                 return result;
             }

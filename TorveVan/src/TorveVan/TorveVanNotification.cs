@@ -92,7 +92,7 @@ namespace Torvevan
         /// </summary>
         public void CreateNotificationChannel()
         {
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
                 return;
 
             string name = "inkstoneView";

@@ -195,7 +195,7 @@ namespace Torvevan
         [JavascriptInterface]
         public void call(string Phone)
         {
-            if (MainActivity.PackageManager.CheckPermission(Android.Manifest.Permission.CallPhone, MainActivity.PackageName) != 0)
+            if (MainActivity.PackageManager.CheckPermission(Android.Manifest.Permission.CallPhone, MainActivity.PackageName) != Android.Content.PM.Permission.Granted)
             {
                 Logs.Log("没有定位权限");
                 MainActivity.RequestPermissions(new string[] { Android.Manifest.Permission.CallPhone }, 700);

@@ -106,7 +106,7 @@ namespace Torvevan
             SendMessageToWX.Req req = new SendMessageToWX.Req();
             req.Transaction = Guid.NewGuid().ToString(); //唯一识别
             req.Message = msg;
-            req.Scene = 0;//对话
+            req.Scene = SendMessageToWX.Req.WXSceneSession;//对话
             WXAPI.SendReq(req);
         }
 
@@ -130,7 +130,7 @@ namespace Torvevan
             SendMessageToWX.Req req = new SendMessageToWX.Req();
             req.Transaction= Guid.NewGuid().ToString(); 
             req.Message = msg;
-            req.Scene = 0;//对话
+            req.Scene = SendMessageToWX.Req.WXSceneSession;//对话
             WXAPI.SendReq(req);
         }
 

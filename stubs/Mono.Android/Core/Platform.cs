@@ -10,7 +10,7 @@ using Android.Host;
 
 namespace Android.OS
 {
-    public enum BuildVersionCodes { P = 28 }
+    public enum BuildVersionCodes { IceCreamSandwich = 14, Kitkat = 19, O = 26, P = 28 }
     public enum StartCommandResult { Sticky = 1 }
     [Flags]
     public enum StartCommandFlags { }

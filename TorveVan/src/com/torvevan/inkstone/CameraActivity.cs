@@ -90,7 +90,7 @@ namespace com.torvevan.inkstone
         /// <returns>解析后的Uri对应的String</returns>
         public static string getPath(Context context, Uri uri)
         {
-            if ((int)Build.VERSION.SdkInt < 19)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
                 return null;
             if (DocumentsContract.IsDocumentUri(context, uri))
             {

@@ -19,10 +19,10 @@ namespace com.torvevan.inkstone
                 View view = LayoutInflater.From(activity).Inflate(Resource.Layout.dialog_question, null);
                 TextView bodyText = view.FindViewById<TextView>(Resource.Id.dialog_body);
                 bodyText.Text = body;
-                view.SetBackgroundColor(new Color(0, 0, 0, 0));
+                view.SetBackgroundColor(Color.Transparent);
                 int minWidth = Convert.ToInt32(Torvevan.JSIBaseClass.WebView.Width * 0.9);
                 view.SetMinimumWidth(minWidth);
-                bodyText.SetTextColor(new Color(0, 0, 0));
+                bodyText.SetTextColor(Color.Black);
                 adDialog.SetTitle(title);
                 adDialog.SetView(view);
                 adDialog.SetButton(positiveText, (s, args) =>
@@ -57,10 +57,10 @@ namespace com.torvevan.inkstone
                 View view = LayoutInflater.From(activity).Inflate(resID, null);
                 TextView bodyText = view.FindViewById<TextView>(Resource.Id.dialog_body);
                 bodyText.Text = "";
-                view.SetBackgroundColor(new Color(0, 0, 0, 0));
+                view.SetBackgroundColor(Color.Transparent);
                 int minWidth = Convert.ToInt32(Torvevan.JSIBaseClass.WebView.Width * 0.9);
                 view.SetMinimumWidth(minWidth);
-                bodyText.SetTextColor(new Color(0, 0, 0));
+                bodyText.SetTextColor(Color.Black);
                 adDialog.SetTitle("");
                 adDialog.SetView(view);
                 adDialog.SetButton2("取消", (s, args) =>
@@ -92,10 +92,10 @@ namespace com.torvevan.inkstone
                 ad.SetView(view);
                 TextView bodyText = view.FindViewById<TextView>(Resource.Id.dialog_body);
                 bodyText.Text = body;
-                view.SetBackgroundColor(new Color(0, 0, 0, 0));
+                view.SetBackgroundColor(Color.Transparent);
                 int minWidth = Convert.ToInt32(Torvevan.JSIBaseClass.WebView.Width * 0.9);
                 view.SetMinimumWidth(minWidth);
-                bodyText.SetTextColor(new Color(0, 0, 0));
+                bodyText.SetTextColor(Color.Black);
                 ad.SetTitle(title);
                 ad.SetButton("确定", (s, args) =>
                 {

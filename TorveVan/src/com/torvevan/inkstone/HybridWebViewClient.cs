@@ -212,7 +212,7 @@ namespace com.torvevan.inkstone
 
                     intent.AddCategory("android.intent.category.BROWSABLE");
                     intent.SetComponent(null);
-                    if (((int)Android.OS.Build.VERSION.SdkInt) >= 14)
+                    if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
                     {
                         intent.Selector = null;
                     }

@@ -17,7 +17,7 @@ namespace com.torvevan.inkstone
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            if ((int)Build.VERSION.SdkInt >= 19)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
             {
                 this.Window.AddFlags(WindowManagerFlags.TranslucentStatus);
                 this.Window.AddFlags(WindowManagerFlags.TranslucentNavigation);
@@ -47,8 +47,8 @@ namespace com.torvevan.inkstone
             pbar.Progress = 5;
             pbar.SecondaryProgress = 0;
             pbar.Alpha = 0.5f;
-            pbar.SetBackgroundColor(new Color(0, 0, 0, 0));
-            lblTC.SetBackgroundColor(new Color(0, 0, 0, 0));
+            pbar.SetBackgroundColor(Color.Transparent);
+            lblTC.SetBackgroundColor(Color.Transparent);
 
             // Must run before the label text and the countdown start, because it sets ts from
             // TimeOut.
