@@ -385,8 +385,6 @@ namespace Torvevan
                     {
                         System.GC.Collect();
                      
-                        int cWidth = CSize.Width;
-                        int cHeight = CSize.Height;
                        
 
                          
@@ -394,7 +392,7 @@ namespace Torvevan
                         
 
 
-                        CBitmap = tvPreview.GetBitmap(cWidth, cHeight);
+                        CBitmap = tvPreview.GetBitmap(CSize.Width, CSize.Height);
                         focused = 2;
                     }
                     catch (System.Exception)

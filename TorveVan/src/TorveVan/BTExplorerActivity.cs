@@ -39,7 +39,7 @@ namespace Torvevan
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.BTExplorerPage);
             
-            DevAdapter = new BTDevAdapter(this.BaseContext, Devs); ;
+            DevAdapter = new BTDevAdapter(this.BaseContext, Devs);
             DefaultDevice = InkstoneConfig.GetConfiguration("DefaultBluetoothDevice", "");
             DevAdapter.DefaultDevice = DefaultDevice;
             //btnBack
@@ -158,7 +158,7 @@ namespace Torvevan
         //建立配对
         private void BtnBound_Click(object sender, EventArgs e)
         {
-            var r = CurrentDevice.CreateBond();
+            CurrentDevice.CreateBond();
             lvwDevs.Adapter = DevAdapter;
 
 
@@ -172,9 +172,8 @@ namespace Torvevan
                 var bluetoothManager = (BluetoothManager)this.GetSystemService(Context.BluetoothService);
                 adapter = bluetoothManager.Adapter;
                 adapter.StartDiscovery();
-            } catch (Exception ex)
+            } catch (Exception)
             {
-                var err = ex.ToString();
             }
            
 

@@ -58,8 +58,7 @@ namespace Torvevan
                     {
                         var vv = MainActivity.PrintWebView;
                         if (pw == "") pw = "350"; if (ph == "") ph = "256";
-                        var MySize = new System.Drawing.Size(Convert.ToInt32(pw), Convert.ToInt32(ph));
-                        Bitmap bitMap = Bitmap.CreateBitmap(MySize.Width, MySize.Height, Bitmap.Config.Argb8888);
+                        Bitmap bitMap = Bitmap.CreateBitmap(Convert.ToInt32(pw), Convert.ToInt32(ph), Bitmap.Config.Argb8888);
                         Canvas canvas = new Canvas(bitMap);
                         vv.Draw(canvas);
                         var device = TorvevanDeviceBlueTooth.getDefaultDevice();
@@ -113,10 +112,7 @@ namespace Torvevan
 
                 if (device != null)
                 {
-                    BluetoothSocket socket = null;
-
-
-                    socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB"));
+                    BluetoothSocket socket = device.CreateRfcommSocketToServiceRecord(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB"));
                     try
                     {
                         socket.Connect();

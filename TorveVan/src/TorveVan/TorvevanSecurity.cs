@@ -118,7 +118,7 @@ namespace Torvevan
                 json.Put("Exception", "签名失败 " + ex.ToString());
 
             }
-            return json.ToString(4); ;
+            return json.ToString(4);
         }
         [Java.Interop.Export("verifySignature")]
         [Android.Webkit.JavascriptInterface]
@@ -145,7 +145,7 @@ namespace Torvevan
                 json.Put("Exception", "验签失败 " + ex.ToString());
 
             }
-            return json.ToString(4); ;
+            return json.ToString(4);
         }
         [Java.Interop.Export("updateCert")]
         [Android.Webkit.JavascriptInterface]
@@ -166,7 +166,7 @@ namespace Torvevan
                 json.Put("Exception", rtns.GetString("message"));
             }
 
-            return json.ToString(4); ;
+            return json.ToString(4);
         }
 
 
@@ -181,7 +181,7 @@ namespace Torvevan
             json.Put("State", 0);
 
             json.Put("Certs", rtns.GetJSONArray("list"));
-            return json.ToString(4); ;
+            return json.ToString(4);
         }
 
         [Java.Interop.Export("getCert")]
@@ -192,7 +192,7 @@ namespace Torvevan
             json.Put("State", 0);
             json.Put("Exception", "");
             json.Put("Cert", CertHelper.GetCert(certname, pwd));
-            return json.ToString(4); ;
+            return json.ToString(4);
         }
     }
 }

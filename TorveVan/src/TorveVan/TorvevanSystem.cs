@@ -96,9 +96,7 @@ namespace Torvevan
         [JavascriptInterface]
         public string getRuntimeMode()
         {
-            var hurl = InkstoneConfig.GetConfiguration("HomeUrl", "https://lc.example");
-
-            return hurl;
+            return InkstoneConfig.GetConfiguration("HomeUrl", "https://lc.example");
         }
 
         /// <summary>

@@ -50,8 +50,7 @@ namespace Torvevan
             context = webv.Context;
             try
             {
-                var p = CheckPermissions();
-                p.Wait();
+                CheckPermissions().Wait();
             }
             catch(Exception ex)
             {

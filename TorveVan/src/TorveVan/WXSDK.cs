@@ -136,10 +136,7 @@ namespace Torvevan
 
         byte[] GetThembData(string imgurl)
         {
-            byte[] mydata = null;
-            WebClient mywebClient = new WebClient();
-            mydata = mywebClient.DownloadData(imgurl);
-            return mydata;
+            return new WebClient().DownloadData(imgurl);
         }
 
 

@@ -29,9 +29,7 @@ namespace com.torvevan.inkstone
 
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeFile(fileName, options);
-
-            return resizedBitmap;
+            return BitmapFactory.DecodeFile(fileName, options);
         }
 
 
@@ -56,8 +54,7 @@ namespace com.torvevan.inkstone
 
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeStream(ms, new Rect(0, 0, 0, 0), options);
-            return resizedBitmap;
+            return BitmapFactory.DecodeStream(ms, new Rect(0, 0, 0, 0), options);
         }
     }
 }

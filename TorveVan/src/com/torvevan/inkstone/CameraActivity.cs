@@ -99,7 +99,7 @@ namespace com.torvevan.inkstone
                     String docId = DocumentsContract.GetDocumentId(uri);
                     String[] split = docId.Split(":");
                     String type = split[0];
-                    if ("primary".ToLower().Equals(type))
+                    if ("primary".Equals(type))
                     {
                         return Environment.ExternalStorageDirectory + "/" + split[1];
                     }
@@ -140,14 +140,14 @@ namespace com.torvevan.inkstone
             } 
             else
             {
-                if ("content".ToLower().Equals(uri.Scheme))
+                if ("content".Equals(uri.Scheme))
                 {
                     if (isGooglePhotosUri(uri))
                         return uri.LastPathSegment;
 
                     return getDataColumn(context, uri, null, null);
                 }
-                else if ("file".ToLower().Equals(uri.Scheme))
+                else if ("file".Equals(uri.Scheme))
                 {
                     return uri.Path;
                 }

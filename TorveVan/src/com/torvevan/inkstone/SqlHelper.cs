@@ -52,7 +52,7 @@ namespace com.torvevan.inkstone
         public static List<List<String>> ExecuteSqlData(SQLiteDatabase db, string sql, string[] selectionArgs)
         {            
             var cursor = db.RawQuery(sql, selectionArgs);
-            bool rt = cursor.MoveToFirst();
+            cursor.MoveToFirst();
             List<List<String>> table = new List<List<String>>();
             int rowNum = cursor.Count;
             for (int i = 0; i < rowNum; i++)
@@ -72,8 +72,7 @@ namespace com.torvevan.inkstone
         //打开连接
         public static SQLiteDatabase OpenDatabase(string dbname)
         {
-            SQLiteDatabase db = global::Android.App.Application.Context.OpenOrCreateDatabase(dbname, FileCreationMode.MultiProcess, null);
-            return db;
+            return global::Android.App.Application.Context.OpenOrCreateDatabase(dbname, FileCreationMode.MultiProcess, null);
         }
 
         //关闭连接

@@ -98,12 +98,10 @@ namespace com.torvevan.inkstone.CommonClasses
         public static int ImportSM2Cert(String containername, String szp7b, String pwd)
         {
             Init();
-            int ret = 0;
             long err = Com.Synovel.Mobile.Priritro.Jni.PririTroJNI.ImportSM2Cert(containername, szp7b, pwd);
             if (err != 0)
                 Toast.MakeText(Torvevan.JSIBaseClass.MainActivity.BaseContext, "证书导入失败，错误代码:" + err, ToastLength.Long).Show();
-            ret = System.Convert.ToInt32(err);
-            return ret;
+            return System.Convert.ToInt32(err);
         }
 
         /// <summary>
@@ -250,13 +248,12 @@ namespace com.torvevan.inkstone.CommonClasses
         /// <returns>{"code": 1, "message": "申请成功", "data": {"user_cert": "MIID4wYKKoEcz1UGAQQCAqCCA9MwggPPAgEB"}}</returns>
         public static String RequestCert(String req)
         {
-            String sret = "";
             String url = string.Format("http://{0}/mobileserver/restful/btk/applycert", ServerIP);
             var client = new System.Net.WebClient();
             Console.WriteLine("申请证书入参:" + req);
             var post_data = Encoding.UTF8.GetBytes(req);
             var response = client.UploadData(url, post_data);
-            sret = Encoding.UTF8.GetString(response);
+            String sret = Encoding.UTF8.GetString(response);
             Console.WriteLine("申请证书出参:" + sret);
             return sret;
         }
@@ -268,13 +265,11 @@ namespace com.torvevan.inkstone.CommonClasses
         /// <returns>{"code": 1, "message": "证书更新成功", "data": {"user_cert": "MIID4wYKKoEcz1UGAQQCAqCCA9MwggPPAgEB"} }</returns>
         public static String UpdateCert(String req)
         {
-            String sret = "";
             String url = string.Format("http://{0}/mobileserver/restful/btk/updatecert", ServerIP);
             var client = new System.Net.WebClient();
             var post_data = Encoding.UTF8.GetBytes(req);
             var response = client.UploadData(url, post_data);
-            sret = Encoding.UTF8.GetString(response);
-            return sret;
+            return Encoding.UTF8.GetString(response);
         }
 
         /// <summary>
@@ -284,13 +279,11 @@ namespace com.torvevan.inkstone.CommonClasses
         /// <returns></returns>
         public static String VerifyP1(String req)
         {
-            String sret = "";
             String url = string.Format("http://{0}/mobileserver/restful/btk/verify_p1", ServerIP);
             var client = new System.Net.WebClient();
             var post_data = Encoding.UTF8.GetBytes(req);
             var response = client.UploadData(url, post_data);
-            sret = Encoding.UTF8.GetString(response);
-            return sret;
+            return Encoding.UTF8.GetString(response);
         }
 
         /// <summary>
@@ -300,13 +293,11 @@ namespace com.torvevan.inkstone.CommonClasses
         /// <returns></returns>
         public static String VerifyP7(String req)
         {
-            String sret = "";
             String url = string.Format("http://{0}/mobileserver/restful/btk/verify_p7", ServerIP);
             var client = new System.Net.WebClient();
             var post_data = Encoding.UTF8.GetBytes(req);
             var response = client.UploadData(url, post_data);
-            sret = Encoding.UTF8.GetString(response);
-            return sret;
+            return Encoding.UTF8.GetString(response);
         }
     }
 }

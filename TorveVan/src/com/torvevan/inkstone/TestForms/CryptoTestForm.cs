@@ -76,8 +76,6 @@ namespace com.torvevan.inkstone.TestForms
 
         private void Btn7_Click(object sender, EventArgs e)
         {
-            // signCertData is never read here; verification uses signDataP7.
-            string signCertData = "MEUCIAr+GQ/Wg9Uku3Jc+HwLP5ohjNMfB4RCzrWgRMbUaw1ZAiEA0VRjBT9RPwESUSgNnuoja05iqsIzXR6rMbV/bL5qyzc=04-09 11:09:50.706 I/mono-stdout(10090): MEUCIAr+GQ/Wg9Uku3Jc+HwLP5ohjNMfB4RCzrWgRMbUaw1ZAiEA0VRjBT9RPwESUSgNnuoja05iqsIzXR6rMbV/bL5qyzc=";
             string p1Data = Convert.ToBase64String(Encoding.UTF8.GetBytes("Welcome to TorveVan"));
 
             // Returns false rather than throwing is assumed only by the toast, which shows
@@ -90,9 +88,6 @@ namespace com.torvevan.inkstone.TestForms
         private void Btn5_Click(object sender, EventArgs e)
         {
             string keyName = "AXContainer_780ee1061f702df9a432a797738f32f720203811629";
-            // signCertData is never read here; the certificate comes from the key container
-            // instead.
-            string signCertData = "MIIDywYKKoEcz1UGAQQCAqCCA7swggO3AgEBMQwwCgYIKoEcz1UBgxEwIQYKKoEcz1UGAQQCAaATBBFXZWxjb21lIHRvIERCU29mdKCCAtYwggLSMIICdaADAgECAhBtC5qZJbXoU6dtprSwp3drMAwGCCqBHM9VAYN1BQAwKDELMAkGA1UEBhMCQ04xGTAXBgNVBAMMEEFuWGludGVzdHNtMnJvb3QwHhcNMjAwNDA4MDQwNDAwWhcNMjAwNjA3MDQwNDAwWjBIMQswCQYDVQQGEwJDTjESMBAGA1UECgwJ6Lqr5Lu96K+BMSUwIwYDVQQDDBzlvpDmlofkupFAMjIwMTA0MTk3NTA2MTk0MTM0MFkwEwYHKoZIzj0CAQYIKoEcz1UBgi0DQgAEqBgmRWSMkaNZl/G4KiERGSL1byx1ArvCEp1lZkCnUAi8TStsbYo6OtkkDF4x/0pMdWJEPWfPymxtV2D7+Yhd7KOCAV0wggFZMB8GA1UdIwQYMBaAFK+M8e5j6QuekyzB7kvkm2dY3RLOMB0GA1UdDgQWBBRhM1gkYk9k7RcVRuX9yRocq9LndjALBgNVHQ8EBAMCBPAwgeMGA1UdHwSB2zCB2DAyoDCgLqQsMCoxCzAJBgNVBAYTAkNOMQwwCgYDVQQLDANDUkwxDTALBgNVBAMMBGNybDEwMqAwoC6GLGh0dHA6Ly9jb25uZWN0b3IuYW54aW5jYS5jb20vc20yY3JsL2NybDEuY3JsMG6gbKBqhmhsZGFwOi8vMTI3LjAuMC4xOjM4OS9DTj1jcmwxLE9VPUNSTCxDPUNOP2NlcnRpZmljYXRlUmV2b2NhdGlvbkxpc3Q/YmFzZT9vYmplY3RjbGFzcz1jUkxEaXN0cmlidXRpb25Qb2ludDAkBggqgRzQFAQBAQQYMRagFBMSMjIwMTA0MTk3NTA2MTk0MTM0MAwGCCqBHM9VAYN1BQADSQAwRgIhAIlf2nrXjWkwprcEA9p3iqZSppMQqhXnoEwAdHik04-09 11:10:25.783 I/mono-stdout(10090): MIIDywYKKoEcz1UGAQQCAqCCA7swggO3AgEBMQwwCgYIKoEcz1UBgxEwIQYKKoEcz1UGAQQCAaATBBFXZWxjb21lIHRvIERCU29mdKCCAtYwggLSMIICdaADAgECAhBtC5qZJbXoU6dtprSwp3drMAwGCCqBHM9VAYN1BQAwKDELMAkGA1UEBhMCQ04xGTAXBgNVBAMMEEFuWGludGVzdHNtMnJvb3QwHhcNMjAwNDA4MDQwNDAwWhcNMjAwNjA3MDQwNDAwWjBIMQswCQYDVQQGEwJDTjESMBAGA1UECgwJ6Lqr5Lu96K+BMSUwIwYDVQQDDBzlvpDmlofkupFAMjIwMTA0MTk3NTA2MTk0MTM0MFkwEwYHKoZIzj0CAQYIKoEcz1UBgi0DQgAEqBgmRWSMkaNZl/G4KiERGSL1byx1ArvCEp1lZkCnUAi8TStsbYo6OtkkDF4x/0pMdWJEPWfPymxtV2D7+Yhd7KOCAV0wggFZMB8GA1UdIwQYMBaAFK+M8e5j6QuekyzB7kvkm2dY3RLOMB0GA1UdDgQWBBRhM1gkYk9k7RcVRuX9yRocq9LndjALBgNVHQ8EBAMCBPAwgeMGA1UdHwSB2zCB2DAyoDCgLqQsMCoxCzAJBgNVBAYTAkNOMQwwCgYDVQQLDANDUkwxDTALBgNVBAMMBGNybDEwMqAwoC6GLGh0dHA6Ly9jb25uZWN0b3IuYW54aW5jYS5jb20vc20yY3JsL2NybDEuY3JsMG6gbKBqhmhsZGFwOi8vMTI3LjAuMC4xOjM4OS9DTj1jcmwxLE9VPUNSTCxDPUNOP2NlcnRpZmljYXRlUmV2b2NhdGlvbkxpc3Q/YmFzZT9vYmplY3RjbGFzcz1jUkxEaXN0cmlidXRpb25Qb2ludDAkBggqgRzQFAQBAQQYMRagFBMSMjIwMTA0MTk3NTA2MTk0MTM0MAwGCCqBHM9VAYN1BQADSQAwRgIhAIlf2nrXjWkwprcEA9p3iqZSppMQqhXnoEwAdHikyeQfAiEAwzYtnRC18GrGqENRcoDjhUuZVWPQYLOYSVndTfOu4zkxgaYwgaMCAQEwPDAoMQswCQYDVQQGEwJDTjEZMBcGA1UEAwwQQW5YaW50ZXN0c20ycm9vdAIQbQuamSW16FOnbaa0sKd3azAKBggqgRzPVQGDETALBgkqgRzPVQGCLQEERzBFAiEA8IyqhryEl4iyjm9lrqa/bZV5IWNjzyIoFx3WfDOD994CICf2LF9DI7474L0eLtcdi9gtw0PXk0CbUuGjfQEPBVoE";
             string p1Data = Convert.ToBase64String(Encoding.UTF8.GetBytes("Welcome to TorveVan"));
             // The verifying certificate is read from the same container that signed, under key
             // "cert" in the returned JSON; GetString throws if that key is absent.
@@ -134,10 +129,9 @@ namespace com.torvevan.inkstone.TestForms
         {
             String p10 = "MIIBBDCBqAIBADBIMQswCQYDVQQGEwJDTjESMBAGA1UEChMJ6Lqr5Lu96K+BMSUwIwYDVQQDExzlvpDmlofkupFAMjIwMTA0MTk3NTA2MTk0MTM0MFkwEwYHKoZIzj0CAQYIKoEcz1UBgi0DQgAEqBgmRWSMkaNZl/G4KiERGSL1byx1ArvCEp1lZkCnUAi8TStsbYo6OtkkDF4x/0pMdWJEPWfPymxtV2D7+Yhd7DAMBggqgRzPVQGDdQUAA0kAMEYCIQCXqtk+Xnib2W5UfrqQ42xt+itblZcgdevO2VIUXMlDeQIhAMvrL+V04JmbsnSF7DwQqLktyKRCrQMXL33vhVlO4I+V";
             String userInfoDn = "CN=张三@110101190001011234,O=身份证,C=CN";
-            String dnStr = userInfoDn;
             // Splits the DN on commas, so a name or value containing a comma would be split into
             // extra parts.
-            String[] lineBreak = dnStr.Split(new Char[] { ',' });
+            String[] lineBreak = userInfoDn.Split(new Char[] { ',' });
             string identifyCode = "";
             string name = "";
             string identifyType = "";

@@ -108,7 +108,7 @@ namespace torvevan.android.webview.noo.wxapi
 
                 Toast.MakeText(BaseContext, wxcallback, ToastLength.Long);
 
-               JsonValue json = JsonValue.Parse(wxcallback);
+               JsonValue.Parse(wxcallback);
 
 
 
