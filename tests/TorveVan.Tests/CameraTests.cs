@@ -12,7 +12,7 @@ using ZXing;
 
 namespace TorveVan.Tests
 {
-    // Jobs 15-17, 20, 35: barcode scan, picture capture and upload, location, CameraActivity.
+    // Barcode scan, picture capture and upload, location, CameraActivity.
     [Collection("device")]
     public class CameraTests
     {

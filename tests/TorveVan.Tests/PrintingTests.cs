@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TorveVan.Tests
 {
-    // Jobs 21-23, 36, 37: Bluetooth devices, printing, EscCommand, InkstoneConfig and SqlHelper.
+    // Bluetooth devices, printing, EscCommand, InkstoneConfig and SqlHelper.
     [Collection("device")]
     public class PrintingTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TorveVan.Tests
 {
-    // Jobs 30-34: SM2 certificates through Torvevan.Security, the SDK behind Com and stubs/CertServer.
+    // SM2 certificates through Torvevan.Security, the SDK behind Com and stubs/CertServer.
     [Collection("device")]
     public class SecurityTests : IDisposable
     {

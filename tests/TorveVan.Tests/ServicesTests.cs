@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TorveVan.Tests
 {
-    // Jobs 13, 18, 19 and 24-29: the PDF viewer, the video call, the screen orientation, WeChat, Alipay and the device info, called as a page calls them.
+    // The PDF viewer, the video call, the screen orientation, WeChat, Alipay and the device info, called as a page calls them.
     [Collection("device")]
     public class ServicesTests
     {

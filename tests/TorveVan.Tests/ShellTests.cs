@@ -12,7 +12,7 @@ using Xunit;
 
 namespace TorveVan.Tests
 {
-    // Jobs 1-12 and 14: the app shell and Torvevan.System, called as a page calls them.
+    // The app shell and Torvevan.System, called as a page calls them.
     [Collection("device")]
     public class ShellTests
     {
