@@ -168,7 +168,7 @@ namespace TorveVan.Tests
             File.Delete(Path.Combine(Device.DataDir, "databases", "Inkstone.db"));
             Assert.Equal("默认", InkstoneConfig.GetConfiguration("Printer'Name", "默认"));
             var db = SqlHelper.OpenDatabase("Inkstone.db");
-            Assert.True(SqlHelper.TableExisits(db, "InkstoneConfig"));
+            Assert.True(SqlHelper.TableExists(db, "InkstoneConfig"));
             Assert.Equal(-1, SqlHelper.ExecuteSqlNoQuery(db, "INSERT INTO Missing VALUES (1)"));
             SqlHelper.Close(db);
             InkstoneConfig.SetConfiguration("Printer'Name", "柜台 \"A\"");

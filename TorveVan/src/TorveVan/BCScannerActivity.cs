@@ -127,13 +127,13 @@ namespace Torvevan
         }
 
         /// <summary>
-        /// Clearing StartScaning lets both worker loops leave on their next check.
+        /// Clearing StartScanning lets both worker loops leave on their next check.
         /// </summary>
         private void TvPreview_SurfaceTextureDestroyed(object sender, TextureView.SurfaceTextureDestroyedEventArgs e)
         {
 
             // 停止
-            StartScaning = false;
+            StartScanning = false;
             if (camera != null)
             {
              
@@ -167,14 +167,14 @@ namespace Torvevan
 
         private void BtnBack_Click(object sender, EventArgs e)
         {  
-            StartScaning = false;
+            StartScanning = false;
             Finish();
         }
 
         System.Drawing.Size CSize = System.Drawing.Size.Empty;
         AutoFocusCallBack AFC = new AutoFocusCallBack();
         Thread thdCapture = null, thd = null;
-        bool StartScaning = true;
+        bool StartScanning = true;
 
 
 
@@ -294,16 +294,16 @@ namespace Torvevan
                 camera.AutoFocus(AFC);
 
                 // 开启扫码线程
-                if (thdCapture == null || !StartScaning)
+                if (thdCapture == null || !StartScanning)
                 {
                     // The threads are created on the first call and again after the surface was
                     // destroyed, which ended them; the flash button's call resumes the suspended pair.
-                    StartScaning = true;
+                    StartScanning = true;
                     thdCapture = new Thread(CaptureImage);
                     thdCapture.IsBackground = true;
                     thdCapture.Start();
 
-                    thd = new Thread(ScaningBarCode);
+                    thd = new Thread(ScanningBarCode);
                     thd.IsBackground = true;
                     thd.Start();
 
@@ -315,7 +315,7 @@ namespace Torvevan
                     thd.Resume();
                 }
 
-                StartScaning = true;
+                StartScanning = true;
 
 
 
@@ -339,7 +339,7 @@ namespace Torvevan
         private void CaptureImage()
         {
 
-            while (this.StartScaning)
+            while (this.StartScanning)
             {
                 try
                 {
@@ -369,11 +369,11 @@ namespace Torvevan
         /// decoded on this worker. focused=2 marks a fresh bitmap, so each grab is decoded at most
         /// once.
         /// </summary>
-        private void ScaningBarCode()
+        private void ScanningBarCode()
         {
 
 
-            while (this.StartScaning)
+            while (this.StartScanning)
             {
                 RunOnUiThread(() =>
                 {
@@ -416,7 +416,7 @@ namespace Torvevan
                         {
                             Vibrator vibrator = (Vibrator)GetSystemService(Android.Content.Context.VibratorService);
                             vibrator.Vibrate(100);  
-                            this.StartScaning = false;
+                            this.StartScanning = false;
                              
                             JSIBaseClass.InvokeJsCallback(JsCallback, JsonConvert.SerializeObject(result.Text));
 

@@ -29,7 +29,7 @@ namespace Torvevan
         internal BluetoothDevice CurrentDevice = null;
         Button btnCancelBound = null;
         Button btnBound = null;
-        Button bntSetDetault = null;
+        Button btnSetDefault = null;
         ListView lvwDevs = null;
         string DefaultDevice = "";
         Android.Views.View CurrentView = null;
@@ -55,8 +55,8 @@ namespace Torvevan
             btnCancelBound = this.FindViewById<Button>(Resource.Id.btnCancelBound);
             btnCancelBound.Click += BtnCancelBound_Click;
 
-            bntSetDetault = this.FindViewById<Button>(Resource.Id.BntSetDetault);
-            bntSetDetault.Click += BntSetDetault_Click;
+            btnSetDefault = this.FindViewById<Button>(Resource.Id.BntSetDetault);
+            btnSetDefault.Click += BtnSetDefault_Click;
 
             //蓝牙部分开始
             var bluetoothManager = (BluetoothManager)this.GetSystemService(Context.BluetoothService);
@@ -78,7 +78,7 @@ namespace Torvevan
             filter = new IntentFilter(BluetoothAdapter.ActionDiscoveryFinished);
             this.RegisterReceiver(receiver, filter);
             btnCancelBound.Enabled = false;
-            bntSetDetault.Enabled = false;
+            btnSetDefault.Enabled = false;
             btnBound.Enabled = false;
         }
         protected override void OnDestroy()
@@ -114,27 +114,27 @@ namespace Torvevan
                 if (CurrentDevice.BondState == Bond.Bonded)
                 {
                     btnCancelBound.Enabled = true;
-                    bntSetDetault.Enabled = true;
+                    btnSetDefault.Enabled = true;
                     btnBound.Enabled = false;
                 }
                 else if (CurrentDevice.BondState == Bond.None)
                 {
                     btnCancelBound.Enabled = false;
-                    bntSetDetault.Enabled = false;
+                    btnSetDefault.Enabled = false;
 
                     btnBound.Enabled = true;
                 }
                 else
                 {
                     btnCancelBound.Enabled = false;
-                    bntSetDetault.Enabled = false;
+                    btnSetDefault.Enabled = false;
 
                     btnBound.Enabled = false;
                 }
            
         }
         //设置为默认打印机
-        private void BntSetDetault_Click(object sender, EventArgs e)
+        private void BtnSetDefault_Click(object sender, EventArgs e)
         {
             InkstoneConfig.SetConfiguration("DefaultBluetoothDevice", CurrentDevice.Address);
             DefaultDevice = CurrentDevice.Address;

@@ -28,7 +28,7 @@ namespace Torvevan
         /// <returns></returns>
         [Export("getInstance")]
         [JavascriptInterface]
-        public virtual Java.Lang.Object getIntance()
+        public virtual Java.Lang.Object getInstance()
         {
             com.torvevan.inkstone.Logs.Log("================================================");
             com.torvevan.inkstone.Logs.Log("获取对象实例:" + Name);

@@ -20,10 +20,10 @@ namespace Torvevan
             this.webView = webv;
             this.context = webv.Context;
         }
-        public override Java.Lang.Object getIntance()
+        public override Java.Lang.Object getInstance()
         {
             System.Console.WriteLine("||||||||||||||||||||||||||||||||||||||||||||");
-            return base.getIntance();
+            return base.getInstance();
 
         }
         [Java.Interop.Export("setCertServerIP")]

@@ -63,7 +63,7 @@ namespace Torvevan
             msg.Description = description;
             msg.MessageExt = url;
             if (imgurl != "")
-                msg.ThumbData = GetThembData(imgurl);
+                msg.ThumbData = GetThumbData(imgurl);
 
             SendMessageToWX.Req req = new SendMessageToWX.Req();
             req.Transaction = DateTime.Now.Ticks.ToString();
@@ -83,7 +83,7 @@ namespace Torvevan
             msg.Description = description;
             msg.MessageExt = code;
             if (imgurl != "")
-                msg.ThumbData = GetThembData(imgurl);
+                msg.ThumbData = GetThumbData(imgurl);
 
             SendMessageToWX.Req req = new SendMessageToWX.Req();
             req.Transaction = DateTime.Now.Ticks.ToString();
@@ -113,7 +113,7 @@ namespace Torvevan
         [JavascriptInterface, Export("ShareImage")]
         public void ShareImage(string imgurl)
         {
-            var stream = new MemoryStream(GetThembData(imgurl));
+            var stream = new MemoryStream(GetThumbData(imgurl));
             var bitmap = BitmapFactory.DecodeStream(stream);
 
             var thumbBitmap = Bitmap.CreateScaledBitmap(bitmap, 50, 50, true);
@@ -134,7 +134,7 @@ namespace Torvevan
             WXAPI.SendReq(req);
         }
 
-        byte[] GetThembData(string imgurl)
+        byte[] GetThumbData(string imgurl)
         {
             return new WebClient().DownloadData(imgurl);
         }

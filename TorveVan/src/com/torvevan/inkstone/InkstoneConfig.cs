@@ -14,7 +14,7 @@ namespace com.torvevan.inkstone
             SQLiteDatabase db = SqlHelper.OpenDatabase("Inkstone.db");
             try
             {
-                if (SqlHelper.TableExisits(db, "InkstoneConfig") == false)
+                if (SqlHelper.TableExists(db, "InkstoneConfig") == false)
                 {
                     db.ExecSQL("CREATE TABLE InkstoneConfig (KeyWord varchar(100) not null,Value varchar(500))");
                     db.ExecSQL("INSERT INTO InkstoneConfig(KeyWord,Value) VALUES (?,?)", new Java.Lang.Object[] { key, value ?? "" });
@@ -40,7 +40,7 @@ namespace com.torvevan.inkstone
             SQLiteDatabase db = SqlHelper.OpenDatabase("Inkstone.db");
             try
             {
-                if (SqlHelper.TableExisits(db, "InkstoneConfig") == false)
+                if (SqlHelper.TableExists(db, "InkstoneConfig") == false)
                 {
                     db.ExecSQL("CREATE TABLE InkstoneConfig (KeyWord varchar(100) not null,Value varchar(500))");
                     db.ExecSQL("INSERT INTO InkstoneConfig(KeyWord,Value) VALUES (?,?)", new Java.Lang.Object[] { key, dvalue ?? "" });

@@ -19,7 +19,7 @@ namespace com.torvevan.inkstone
     {
         private const int NOTIFICATION_ID = 0;
         private UdpClient uc = new UdpClient(AddressFamily.InterNetwork);
-        public static bool IsRuning = false;
+        public static bool IsRunning = false;
 
 
         private static string Manufacturer = "";
@@ -40,9 +40,9 @@ namespace com.torvevan.inkstone
             Hardware = Build.Hardware;//硬件名称(bullhead)
             Model = Build.Model; // 型号 (Nexus 5X)
             OS = Xamarin.Essentials.DeviceInfo.Platform.ToString() + " | " + Xamarin.Essentials.DeviceInfo.VersionString;
-            if (!IsRuning)
+            if (!IsRunning)
             {
-                IsRuning = true;
+                IsRunning = true;
                 Thread T2 = new Thread(new ThreadStart(HeartBeatService));
                 T2.IsBackground = true;
                 T2.Start();
@@ -70,7 +70,7 @@ namespace com.torvevan.inkstone
         public void HeartBeatService()
         {
             uc.Client.SendTimeout = 500;
-            while (IsRuning)
+            while (IsRunning)
             {
                 try
                 {
@@ -99,12 +99,12 @@ namespace com.torvevan.inkstone
         public void ReceiveService()
         {
             //接收数据
-            IPEndPoint RemotIpep = new IPEndPoint(IPAddress.Any, 0);
-            while (IsRuning)
+            IPEndPoint RemoteIpep = new IPEndPoint(IPAddress.Any, 0);
+            while (IsRunning)
             {
                 try
                 {
-                    byte[] bytRecv = uc.Receive(ref RemotIpep);
+                    byte[] bytRecv = uc.Receive(ref RemoteIpep);
                     string message = Encoding.UTF8.GetString(bytRecv);
 
                     if (message.IndexOf("\"T\" : 0") < 0)
@@ -131,7 +131,7 @@ namespace com.torvevan.inkstone
         {
 
             Logs.Log("深蓝消息服务 销毁");
-            IsRuning = false;
+            IsRunning = false;
             uc.Close();
             base.OnDestroy();
         }

@@ -30,7 +30,7 @@ namespace com.torvevan.inkstone
         }
 
         //判断表是否存在
-        public static bool TableExisits(SQLiteDatabase db,string tablename)
+        public static bool TableExists(SQLiteDatabase db,string tablename)
         {
             bool res = false;
             string sql = "SELECT * FROM sqlite_master where type='table' and name=?";

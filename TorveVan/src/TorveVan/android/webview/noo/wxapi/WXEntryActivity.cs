@@ -56,10 +56,10 @@ namespace torvevan.android.webview.noo.wxapi
 
         }
 
-        public void OnReq(BaseReq arg0)
+        public void OnReq(BaseReq req)
         {
 
-            Logs.Log("WXEntryActivity onReq:" + (arg0 == null ? null : arg0.ToString()));
+            Logs.Log("WXEntryActivity onReq:" + (req == null ? null : req.ToString()));
 
         }
         public void OnResp(BaseResp resp)

@@ -19,17 +19,17 @@ namespace torvevan.android.webview.noo.wxapi
     {
         IWXAPI wxAPI;
 
-        public void OnReq(BaseReq p0)
+        public void OnReq(BaseReq req)
         {
 
       
         }
 
-        public void OnResp(BaseResp p0)
+        public void OnResp(BaseResp resp)
         {
   
             // In the WeChat SDK, 0 means success, -1 an error and -2 a user cancel.
-            switch (p0.errCode)
+            switch (resp.errCode)
             {
                 case 0:
 
@@ -43,12 +43,12 @@ namespace torvevan.android.webview.noo.wxapi
             }
 
 
-            Toast.MakeText(BaseContext, p0.ErrStr + p0.errCode, ToastLength.Long).Show();
-            Logs.Log("回调:" + TorvevanPayWXPay.CallBack + "  PayCode:" + p0.errCode+ p0.ErrStr);
+            Toast.MakeText(BaseContext, resp.ErrStr + resp.errCode, ToastLength.Long).Show();
+            Logs.Log("回调:" + TorvevanPayWXPay.CallBack + "  PayCode:" + resp.errCode+ resp.ErrStr);
 
             // The script receives errCode and ErrStr joined with no separator, for example "-2"
             // followed by the message.
-            JSIBaseClass.InvokeJsCallback(TorvevanPayWXPay.CallBack,  p0.errCode  +p0.ErrStr);
+            JSIBaseClass.InvokeJsCallback(TorvevanPayWXPay.CallBack,  resp.errCode  +resp.ErrStr);
 
 
             this.Finish();

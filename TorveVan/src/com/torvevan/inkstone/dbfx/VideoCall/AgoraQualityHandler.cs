@@ -56,12 +56,12 @@ namespace com.torvevan.inkstone.dbfx.VideoCall
         }
 
         /// <summary>
-        /// p0 is the quality value passed by the SDK and is forwarded unchanged; the activity must
+        /// The quality value passed by the SDK is forwarded unchanged; the activity must
         /// still be usable when the callback arrives.
         /// </summary>
-        public override void OnLastmileQuality(int p0)
+        public override void OnLastmileQuality(int quality)
         {
-            _context.OnLastmileQuality(p0);
+            _context.OnLastmileQuality(quality);
         }
     }
 }
